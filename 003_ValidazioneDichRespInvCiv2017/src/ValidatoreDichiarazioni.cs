@@ -552,6 +552,7 @@ namespace ValidazioneDichRespInvCiv2017
                     w.Dispose();
 
                     erroreValidazione = erroreValidazione + responseFileData + "\r\n";
+                    statoValidazione = Utility.StatoValidazione.ErroriBloccanti;
                 }
                 finally
                 {
@@ -633,8 +634,8 @@ namespace ValidazioneDichRespInvCiv2017
             // never softened back to a warning.
             if (args.Message.ToLower().Contains("pattern"))
             {
-                // The appinfo code is read only off element nodes. On other nodes the code
-                // captured earlier in the read loop is reused.
+                // The appinfo code is read off the node being validated; on a start element (an
+                // attribute error) the code captured earlier in the read loop is reused.
                 if (!(reader.NodeType == XmlNodeType.Element))
                 {
                     appInfoErrore = SchemaDichiarazioniInfo.GetAppInfoErrore(reader);
@@ -681,7 +682,7 @@ namespace ValidazioneDichRespInvCiv2017
                 statoValidazione = Utility.StatoValidazione.ErroriBloccanti;
                 object tAppInfoErrore = SchemaDichiarazioniInfo.GetAppInfoErrore(reader);
 
-                if (!string.IsNullOrEmpty(appInfoErrore))
+                if (!string.IsNullOrEmpty((string)tAppInfoErrore))
                 {
                     Utility.AggiungiErrore(chiaveDichiarazione, tAppInfoErrore.ToString().Trim() + " - " + args.Message, '£', 0);
                     Utility.AggiungiErrore(string.Empty, "\r\n", '£', 0);

@@ -4,7 +4,6 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
-using Utility;
 
 namespace ValidazioneDichRespInvCiv2017
 {
