@@ -1043,10 +1043,10 @@ namespace DichiarazioniOfflineWPF2017.DAL
                                                        item.Nome,
                                                        item.Cognome,
                                                        DataNascita = GetDate(item.DataNascita),
-                                                       item.StatoPVComuneNascita.CodiceStato,
-                                                       item.StatoPVComuneNascita.Provincia,
-                                                       item.StatoPVComuneNascita.Comune,
-                                                       item.StatoPVComuneNascita.CittaEstero,
+                                                       CodiceStatoNascita = item.StatoPVComuneNascita.CodiceStato,
+                                                       ProvinciaNascita = item.StatoPVComuneNascita.Provincia,
+                                                       ComuneNascita = item.StatoPVComuneNascita.Comune,
+                                                       CittaEsteroNascita = item.StatoPVComuneNascita.CittaEstero,
                                                        item.IndirizzoResidenza.StatoPVComune.CodiceStato,
                                                        item.IndirizzoResidenza.StatoPVComune.Provincia,
                                                        item.IndirizzoResidenza.StatoPVComune.Comune,
@@ -1487,7 +1487,7 @@ namespace DichiarazioniOfflineWPF2017.DAL
                     {
                         Connection.Execute(GetCommand("cmdContattoDelete"), new
                                           {
-                                              IdDichiarazione = dic.AltroGenitoreRL.Contatto.Id
+                                              Id = dic.AltroGenitoreRL.Contatto.Id
                                           });
                     }
                 }
@@ -1502,7 +1502,7 @@ namespace DichiarazioniOfflineWPF2017.DAL
                     {
                         Connection.Execute(GetCommand("cmdContattoDelete"), new
                                           {
-                                              IdDichiarazione = dic.Istituto.Contatto.Id
+                                              Id = dic.Istituto.Contatto.Id
                                           });
                     }
                 }
@@ -1778,14 +1778,14 @@ namespace DichiarazioniOfflineWPF2017.DAL
                                 {
                                     idDichiarazione = ret.Id,
                                     AnnoCorrente
-                                }, buffered: true).FirstOrDefault();
+                                }, buffered: true).FirstOrDefault() ?? new Ricovero();
                 ret.RicoveroAnnoCorrente.IsAnnoCorrente = true;
                 ret.RicoveroAnnoPrecedente = Connection.Query<Ricovero>(GetCommand("cmdRicoveriGet"),
                                new
                                {
                                    idDichiarazione = ret.Id,
                                    AnnoCorrente = AnnoCorrente - 1
-                               }, buffered: true).FirstOrDefault();
+                               }, buffered: true).FirstOrDefault() ?? new Ricovero();
                 ret.RicoveroAnnoPrecedente.IsAnnoCorrente = false;
                 if (ret.RicoveroAnnoCorrente != null)
                 {
@@ -1996,10 +1996,10 @@ namespace DichiarazioniOfflineWPF2017.DAL
                                                        item.Nome,
                                                        item.Cognome,
                                                        DataNascita = GetDate(item.DataNascita),
-                                                       item.StatoPVComuneNascita.CodiceStato,
-                                                       item.StatoPVComuneNascita.Provincia,
-                                                       item.StatoPVComuneNascita.Comune,
-                                                       item.StatoPVComuneNascita.CittaEstero,
+                                                       CodiceStatoNascita = item.StatoPVComuneNascita.CodiceStato,
+                                                       ProvinciaNascita = item.StatoPVComuneNascita.Provincia,
+                                                       ComuneNascita = item.StatoPVComuneNascita.Comune,
+                                                       CittaEsteroNascita = item.StatoPVComuneNascita.CittaEstero,
                                                        item.IdInQualitaDi,
                                                        item.FlagPresDatiResidenza,
                                                        item.IndirizzoResidenza.StatoPVComune.CodiceStato,

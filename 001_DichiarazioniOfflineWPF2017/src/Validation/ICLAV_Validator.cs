@@ -2,7 +2,6 @@ using Common.Utilities;
 using DichiarazioniOfflineWPF2017.Enums;
 using DichiarazioniOfflineWPF2017.Helpers;
 using DichiarazioniOfflineWPF2017.Model;
-using DichiarazioniOfflineWPF2017.Model.Error;
 using DichiarazioniOfflineWPF2017.Model.ModelEnum;
 using DichiarazioniOfflineWPF2017.ViewModels;
 using System;

@@ -6,7 +6,6 @@ using DichiarazioniOfflineWPF2017.Controls;
 using System.Windows.Controls;
 using DichiarazioniOfflineWPF2017.Model;
 using DichiarazioniOfflineWPF2017.Helpers;
-using DichiarazioniOfflineWPF.Model.Entities;
 
 namespace DichiarazioniOfflineWPF2017.Views
 {

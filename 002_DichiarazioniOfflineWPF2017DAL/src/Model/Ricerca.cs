@@ -1,0 +1,47 @@
+using System;
+using System.Xml.Serialization;
+
+namespace DichiarazioniOfflineWPF2017.Model
+{
+    /// <summary>
+    /// Riga dei risultati di ricerca e dell'elenco delle dichiarazioni da impacchettare.
+    /// </summary>
+    public class RicercaDichiarazioneResult : BaseModel
+    {
+        public int Id { get; set; }
+
+        public int IdTipoModello { get; set; }
+
+        public int IdTipoIndennita { get; set; }
+
+        public int AnnoEmissione { get; set; }
+
+        public string Cognome { get; set; }
+
+        [XmlIgnore]
+        public bool IsSelected { get; set; }
+
+        public bool FlagAnnullamento { get; set; }
+
+        public string NomePacchetto { get; set; }
+
+        public DateTime? DataCreazionePacchetto { get; set; }
+    }
+
+    /// <summary>
+    /// Criteri di ricerca delle dichiarazioni; un codice fiscale vuoto non filtra.
+    /// </summary>
+    public class RicercaDichiarazionePars : BaseModel
+    {
+        public RicercaDichiarazionePars()
+        {
+            CodiceFiscale = string.Empty;
+        }
+
+        public int? IdTipoModello { get; set; }
+
+        public string CodiceFiscale { get; set; }
+
+        public int? AnnoEmissione { get; set; }
+    }
+}
