@@ -1,12 +1,10 @@
 using System;
 using DichiarazioniOfflineWPF2017.Helpers;
 using DichiarazioniOfflineWPF2017.Model;
-using DichiarazioniOfflineWPF2017.Resources;
 using DichiarazioniOfflineWPF2017.ViewModels;
 using System.Collections.Generic;
 using log4net;
 using DichiarazioniOfflineWPF2017.Enums;
-using DichiarazioniOfflineWPF2017.Utility;
 using System.Reflection;
 using Common.Utilities;
 using System.ComponentModel.DataAnnotations;

@@ -1,11 +1,7 @@
 using DichiarazioniOfflineWPF2017.Validation;
-using Ralvevo.Validation.Extensions;
-using DichiarazioniOfflineWPF2017.Validation.Validators;
 using DichiarazioniOfflineWPF2017.ViewModels;
-using Ralvevo.Helpers.Extensions.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Collections.Generic;
-using DichiarazioniOfflineWPF2017.Resources;
 using DichiarazioniOfflineWPF2017.BL;
 using DichiarazioniOfflineWPF2017.Helpers;
 using System.Reflection;

@@ -2,7 +2,6 @@ using DichiarazioniOfflineWPF2017.BL;
 using DichiarazioniOfflineWPF2017.Enums;
 using DichiarazioniOfflineWPF2017.Helpers;
 using DichiarazioniOfflineWPF2017.Model;
-using DichiarazioniOfflineWPF2017.ModelViewHelpers;
 using DichiarazioniOfflineWPF2017.Service;
 using DichiarazioniOfflineWPF2017.Validation;
 using System;

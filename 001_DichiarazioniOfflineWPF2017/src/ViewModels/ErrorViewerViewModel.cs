@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DichiarazioniOfflineWPF2017.Resources;
-using Ralvevo.Helpers.Extensions;
 using DichiarazioniOfflineWPF2017.Validation;
 using DichiarazioniOfflineWPF2017.Base;
 using System.ComponentModel;

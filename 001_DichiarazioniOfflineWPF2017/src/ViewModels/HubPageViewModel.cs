@@ -8,10 +8,8 @@ using System.Windows;
 
 using DichiarazioniOfflineWPF2017.Base;
 using DichiarazioniOfflineWPF2017.Enums;
-using DichiarazioniOfflineWPF2017.Factories;
 using DichiarazioniOfflineWPF2017.Helpers;
 using DichiarazioniOfflineWPF2017.Mediators;
-using DichiarazioniOfflineWPF2017.Messages;
 using DichiarazioniOfflineWPF2017.Model;
 using DichiarazioniOfflineWPF2017.Service;
 using DichiarazioniOfflineWPF2017.Services;
@@ -22,7 +20,6 @@ using Common.Utilities;
 
 using GalaSoft.MvvmLight.Messaging;
 
-using Microsoft.Practices.ServiceLocation;
 
 namespace DichiarazioniOfflineWPF2017.ViewModels {
     /// <summary>

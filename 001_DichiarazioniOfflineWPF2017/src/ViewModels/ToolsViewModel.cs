@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Text;
 using System.Windows;
 using DichiarazioniOfflineWPF2017.Base;
-using DichiarazioniOfflineWPF2017.Constants;
 using DichiarazioniOfflineWPF2017.Helpers;
 using DichiarazioniOfflineWPF2017.Mediators;
 using DichiarazioniOfflineWPF2017.Model;

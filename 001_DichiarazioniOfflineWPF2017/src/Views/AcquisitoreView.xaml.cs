@@ -4,7 +4,6 @@ using DichiarazioniOfflineWPF2017.Helpers;
 using DichiarazioniOfflineWPF2017.Mediators;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using Microsoft.Practices.ServiceLocation;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
