@@ -62,7 +62,7 @@ namespace DichiarazioniOfflineWPF2017.Validation
         /// <param name="IsAnnoCorrente"></param>
         /// <param name="DataDecesso"></param>
         /// <returns></returns>
-        public IEnumerable<ValidationError> ValidateRicoveroPROP(DateTime DataPresentazione, int annoDiRiferimento, RicoveroACCASPS ricovero, List<RicoveroACCASPS> ricoveri, List<SoggiornoEstero> soggiorni, bool IsAnnoCorrente, bool IsSollecito, DateTime? DataDecesso)
+        public IEnumerable<ValidationError> ValidateRicoveroPROP(DateTime DataPresentazione, int annoDiRiferimento, RicoveroACCASPS ricovero, List<RicoveroACCASPS> ricoveri, List<SoggiornoEstero> soggiorni, bool IsAnnoCorrente, bool IsSollecito, DateTime? DataDecesso = null)
         {
             using (TraceMonitor traceUtility = new TraceMonitor(MethodBase.GetCurrentMethod()))
             {
@@ -94,7 +94,7 @@ namespace DichiarazioniOfflineWPF2017.Validation
         /// <param name="IsAnnoCorrente"></param>
         /// <param name="DataDecesso"></param>
         /// <returns></returns>
-        public IEnumerable<ValidationError> ValidateRicoveroSSN(DateTime DataPresentazioneDichiarazione, int annoDiRiferimento, RicoveroACCASPS ricovero, List<RicoveroACCASPS> ricoveri, List<SoggiornoEstero> soggiorni, bool IsAnnoCorrente, bool IsSollecito, DateTime? DataDecesso)
+        public IEnumerable<ValidationError> ValidateRicoveroSSN(DateTime DataPresentazioneDichiarazione, int annoDiRiferimento, RicoveroACCASPS ricovero, List<RicoveroACCASPS> ricoveri, List<SoggiornoEstero> soggiorni, bool IsAnnoCorrente, bool IsSollecito, DateTime? DataDecesso = null)
         {
             using (TraceMonitor traceUtility = new TraceMonitor(MethodBase.GetCurrentMethod()))
             {
@@ -167,7 +167,7 @@ namespace DichiarazioniOfflineWPF2017.Validation
             }	
         }
 
-        public IEnumerable<ValidationError> ValidateSoggiornoEstero(Indirizzo indirizzo, Periodo periodo, ObservableCollection<Periodo> periodi, List<RicoveroACCASPS> ricoveri, int annoRiferimento, bool IsAnnoCorrente, bool IsSollecito, DateTime? DataDecesso)
+        public IEnumerable<ValidationError> ValidateSoggiornoEstero(Indirizzo indirizzo, Periodo periodo, ObservableCollection<Periodo> periodi, List<RicoveroACCASPS> ricoveri, int annoRiferimento, bool IsAnnoCorrente, bool IsSollecito, DateTime? DataDecesso = null)
         {
             using (TraceMonitor traceUtility = new TraceMonitor(MethodBase.GetCurrentMethod()))
             {

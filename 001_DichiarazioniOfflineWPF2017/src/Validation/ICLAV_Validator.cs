@@ -23,7 +23,7 @@ namespace DichiarazioniOfflineWPF2017.Validation
         /// <summary>
         /// Valida le date del periodo di attività lavorativa selezionato
         /// </summary>
-        public IEnumerable<ValidationError> ValidaDatePeriodoAttivitaLavorativa(DateTime DataPresentazione, List<Periodo> periodi, decimal Importo, DateTime DataInizioPeriodo, DateTime DataFinePeriodo, int annoDiRiferimento, DateTime DataFinePeriodoPrec, bool Max6, bool IsAnnoCorrente, bool IsSollecito, DateTime? DataDecesso)
+        public IEnumerable<ValidationError> ValidaDatePeriodoAttivitaLavorativa(DateTime DataPresentazione, List<Periodo> periodi, decimal Importo, DateTime DataInizioPeriodo, DateTime DataFinePeriodo, int annoDiRiferimento, DateTime DataFinePeriodoPrec, bool Max6, bool IsAnnoCorrente, bool IsSollecito, DateTime? DataDecesso = null)
         {
             using (new TraceMonitor(MethodInfo.GetCurrentMethod()))
             {

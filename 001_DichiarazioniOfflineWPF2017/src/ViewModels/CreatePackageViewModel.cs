@@ -20,6 +20,8 @@ using System.Diagnostics;
 using DichiarazioniOfflineWPF2017.Mediators;
 using DichiarazioniOfflineWPF2017.Services;
 using GalaSoft.MvvmLight.Messaging;
+using ValidazioneDichRespInvCiv2017;
+using HeaderAndTail = ValidazioneDichRespInvCiv2017.HeadAndTailMaker;
 
 namespace DichiarazioniOfflineWPF2017.ViewModels
 {
@@ -574,10 +576,9 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                     var zipPath = string.Format("{0}.zip", pacchettoPath);
                     // Each step reads the file the previous one wrote, so this order must be kept.
                     GZipCompressor.Compress(xmlPacchetto, zipPath);
-                    // Takes the fourth digit of the year for the extension, e.g. 2017 gives "7"
-                    // and the file ".M7C". AnnoEmissione must have at least four digits or
-                    // Substring throws. It is kept equal to Anno by the Anno setter.
-                    var anno = Item.AnnoEmissione.ToString().Substring(3, 1);
+                    // The extension is the one the validator and the unlock use: ".M6C", and
+                    // ".M5C" for 2016. AnnoEmissione is kept equal to Anno by the Anno setter.
+                    var anno = Item.AnnoEmissione == 2016 ? "5" : "6";
                     var cnPath = string.Format("{0}.M{1}C", pacchettoPath, anno);
                     // The framed file is built from the compressed file, with "<###>" and "<#+#>"
                     // as header and tail markers.

@@ -177,55 +177,6 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
             }
         }
 
-        /// <summary>
-        /// Moves FileName's package files from Creati to Sbloccati. FileName has no extension:
-        /// "ABC" moves Creati\ABC.xml, .zip, .M5C and .M6C, whichever exist. File.Move throws if
-        /// the target already exists, and files moved earlier stay moved.
-        /// </summary>
-        private void MoveFiles(string FileName)
-        {
-            try
-            {
-                using (TraceMonitor t = new TraceMonitor(System.Reflection.MethodBase.GetCurrentMethod()))
-                {
-                    string packageToCheck = string.Format("{0}\\{1}", FileUtils.FormatPathPacchetti(FileUtils.PacchettiDirectory.Creati), FileName);
-                    string unlockedPackage = string.Format("{0}.xml", packageToCheck);
-                    string unlockedAttachment = string.Format("{0}.zip", packageToCheck);
-                    string lockedAttachment = string.Format("{0}.M5C", packageToCheck);
-                    string lockedAttachment2 = string.Format("{0}.M6C", packageToCheck);
-
-                    if (File.Exists(unlockedPackage))
-                    {
-                        string dest = string.Format("{0}\\{1}.xml", FileUtils.FormatPathPacchetti(FileUtils.PacchettiDirectory.Sbloccati), FileName);
-                        File.Move(unlockedPackage, dest);
-                    }
-
-                    if (File.Exists(unlockedAttachment))
-                    {
-                        string dest = string.Format("{0}\\{1}.zip", FileUtils.FormatPathPacchetti(FileUtils.PacchettiDirectory.Sbloccati), FileName);
-                        File.Move(unlockedAttachment, dest);
-                    }
-
-                    if (File.Exists(lockedAttachment))
-                    {
-                        string dest = string.Format("{0}\\{1}.M5C", FileUtils.FormatPathPacchetti(FileUtils.PacchettiDirectory.Sbloccati), FileName);
-                        File.Move(lockedAttachment, dest);
-                    }
-
-                    if (File.Exists(lockedAttachment2))
-                    {
-                        string dest = string.Format("{0}\\{1}.M6C", FileUtils.FormatPathPacchetti(FileUtils.PacchettiDirectory.Sbloccati), FileName);
-                        File.Move(lockedAttachment2, dest);
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                Logger.LogError("MoveUnlockedFiles", ex);
-                throw;
-            }
-        }
-
         #endregion
 
         #region Commands

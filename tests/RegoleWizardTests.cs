@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using DichiarazioniOfflineWPF2017.Model;
+using DichiarazioniOfflineWPF2017.Validation;
+using DichiarazioniOfflineWPF2017.ViewModels;
+using Xunit;
+
+namespace DichiarazioniOfflineWPF2017.Tests
+{
+    /// <summary>
+    /// The wizards' rules: through the validators whose view model loads under Mono, otherwise
+    /// through the ValidationUtils period rules the wizards call.
+    /// </summary>
+    public class RegoleWizardTests
+    {
+        private static readonly DateTime Presentazione = new DateTime(2017, 6, 30);
+
+        private static Periodo Periodo(int meseDal, int giornoDal, int meseAl, int giornoAl, int anno = 2017)
+        {
+            return new Periodo { Dal = new DateTime(anno, meseDal, giornoDal), Al = new DateTime(anno, meseAl, giornoAl) };
+        }
+
+        private static IEnumerable<ValidationError> Generico(Periodo nuovo, DateTime? decesso = null, params Periodo[] esistenti)
+        {
+            return ValidationUtils.ValidaDatePeriodoGenerico(new ObservableCollection<Periodo>(esistenti), Presentazione, nuovo.Dal.Value, nuovo.Al.Value, 2017, new DateTime(2016, 12, 31), true, false, decesso);
+        }
+
+        [Fact]
+        public void PeriodoGenerico_FuoriAnnoSovrappostoEDopoIlDecesso()
+        {
+            Assert.Empty(Generico(Periodo(2, 1, 2, 10)));
+            Assert.NotEmpty(Generico(Periodo(1, 1, 1, 10, 2016)));
+            Assert.NotEmpty(Generico(Periodo(2, 5, 2, 15), null, Periodo(2, 1, 2, 10)));
+            Assert.NotEmpty(Generico(Periodo(3, 1, 3, 20), new DateTime(2017, 3, 10)));
+        }
+
+        [Fact]
+        public void ACC_AS_PS_RicoveroSSN_SenzaDataDecesso_PeriodoOltreLaPresentazione()
+        {
+            ACC_AS_PS_Validator validator = new ACC_AS_PS_Validator(new ACC_AS_PS_ViewModel());
+            RicoveroACCASPS ricovero = new RicoveroACCASPS { Istituto = "OSPEDALE A", DataInizio = new DateTime(2017, 5, 1), DataFine = new DateTime(2017, 5, 10) };
+            Assert.Empty(validator.ValidateRicoveroSSN(Presentazione, 2017, ricovero, new List<RicoveroACCASPS>(), new List<SoggiornoEstero>(), true, false));
+
+            ricovero.DataFine = new DateTime(2017, 7, 10);
+            Assert.NotEmpty(validator.ValidateRicoveroSSN(Presentazione, 2017, ricovero, new List<RicoveroACCASPS>(), new List<SoggiornoEstero>(), true, false));
+        }
+
+        [Fact]
+        public void Accompagnamento_Ricoveri_RicoveratoSenzaPeriodi()
+        {
+            ICRIC_Accompagnamento dich = new ICRIC_Accompagnamento();
+            dich.RicoveroAnnoCorrente.InPassatoGratuito = true;
+            Accompagnamento_ViewModel vm = new Accompagnamento_ViewModel { Item = dich, CurrentStep = 1 };
+            Assert.Equal("RICOVERI ANNO CORRENTE", Assert.Single(new Accompagnamento_Validator(vm).Validate(null)).FieldName);
+
+            dich.RicoveroAnnoCorrente.Periodi.Add(Periodo(2, 1, 2, 10));
+            Assert.Empty(new Accompagnamento_Validator(vm).Validate(null));
+        }
+
+        [Fact]
+        public void RicercaSbloccaValidator_SenzaCriteri_Errore()
+        {
+            RicercaSbloccaViewModel vm = new RicercaSbloccaViewModel { Item = new RicercaDichiarazionePars() };
+            Assert.Single(new RicercaSbloccaValidator(vm).Validate(null));
+            vm.Item.AnnoEmissione = 2017;
+            Assert.Empty(new RicercaSbloccaValidator(vm).Validate(null));
+        }
+    }
+}
