@@ -55,6 +55,22 @@ namespace DichiarazioniOfflineWPF2017.Tests
         }
 
         [Fact]
+        public void Avvio_CartellaNuova_DatabaseCreatoEAggiornato_RiavvioConIDati()
+        {
+            string nuova = Path.Combine(cartella, "nuova");
+            Directory.CreateDirectory(nuova);
+            Avvio.Inizializza(nuova);
+            DichiarazioniBL bl = new DichiarazioniBL();
+            Assert.Equal(0, bl.CountDichiarazioni());
+            Assert.Contains(new LookupBL().BaseLookupGet("Stati"), s => s.Codice == "MV");
+            bl.ICLAVInsert(DichiarazioniDalTests.Compila(new ICLAV(), "RSSMRA80A01H501U", 2, 1, 0, 0));
+
+            Avvio.Inizializza(nuova);
+            Assert.Equal(1, new DichiarazioniBL().CountDichiarazioni());
+            Assert.True(File.Exists(Path.Combine(nuova, "DichiarazioniOffline.sdf")));
+        }
+
+        [Fact]
         public void DichiarazioniBL_FornitoreSalvatoERiletto()
         {
             DichiarazioniBL bl = new DichiarazioniBL();

@@ -1,14 +1,16 @@
 using System;
+using System.Deployment.Application;
 using System.Windows;
 using System.Windows.Threading;
 using DichiarazioniOfflineWPF2017.Helpers;
 using DichiarazioniOfflineWPF2017.Mediators;
+using DichiarazioniOfflineWPF2017.Utils;
 
 namespace DichiarazioniOfflineWPF2017
 {
     /// <summary>
-    /// Shows the splash while the program starts, then the hub; the program ends when the hub
-    /// closes.
+    /// Shows the splash while the program starts (and keeps the ClickOnce address when deployed
+    /// so), then the hub; the program ends when the hub closes.
     /// </summary>
     public partial class App : Application
     {
@@ -24,6 +26,8 @@ namespace DichiarazioniOfflineWPF2017
             };
             splash.Show();
             Avvio.Inizializza(AppDomain.CurrentDomain.BaseDirectory);
+            if (ApplicationDeployment.IsNetworkDeployed)
+                GlobalProperties.DeploymentURL = ApplicationDeployment.CurrentDeployment.UpdateLocation.ToString();
             splash.Close();
 
             using (HubPageDialogDirector hub = new HubPageDialogDirector())
