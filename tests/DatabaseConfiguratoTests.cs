@@ -10,26 +10,38 @@ using Xunit;
 namespace DichiarazioniOfflineWPF2017.Tests
 {
     /// <summary>
-    /// Tests that reach the database the way the app does: through the BL, on the database of the
-    /// config, in the working directory (a new temp folder here).
+    /// The app folder of the tests that reach the database the way the app does: through the BL,
+    /// on the database of the config, in the working directory (a new temp folder here). They share
+    /// the working directory and the BL, so they run one at a time.
     /// </summary>
-    public class DatabaseConfiguratoTests : IDisposable
+    public abstract class CartellaApplicazione : IDisposable
     {
-        private readonly string cartella = Path.Combine(Path.GetTempPath(), "app" + Guid.NewGuid().ToString("N"));
+        protected readonly string cartella = Path.Combine(Path.GetTempPath(), "app" + Guid.NewGuid().ToString("N"));
         private readonly string corrente = Environment.CurrentDirectory;
 
-        public DatabaseConfiguratoTests()
+        protected CartellaApplicazione()
         {
             Directory.CreateDirectory(cartella);
             Environment.CurrentDirectory = cartella;
             DichiarazioniBL.ApriDatabase();
+            // The stylesheets and the schema, as they stand in the app folder.
+            foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.xs*", SearchOption.AllDirectories))
+            {
+                string destinazione = cartella + file.Substring(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/').Length);
+                Directory.CreateDirectory(Path.GetDirectoryName(destinazione));
+                File.Copy(file, destinazione);
+            }
         }
 
         public void Dispose()
         {
             Environment.CurrentDirectory = corrente;
         }
+    }
 
+    [Collection("Cartella applicazione")]
+    public class DatabaseConfiguratoTests : CartellaApplicazione
+    {
         private const string StringaICLAV = "RSSMRA80A01H501U7120000000000B00";
 
         [Fact]

@@ -51,7 +51,7 @@ namespace DichiarazioniOfflineWPF2017.Tests
         {
             Dal.DbUpgrade();
             Dal.DbUpgrade();
-            Assert.Single(Lookup.BaseLookupGet("Stati").Where(s => s.Codice == "MV"));
+            Assert.Single(Lookup.BaseLookupGet("Stati"), s => s.Codice == "MV");
             var qualifiche = Lookup.BaseLookupGet("TipoInQualitaDi");
             Assert.Equal(new[] { "4", "5", "6", "7" }, new[] { "Genitore affidatario", "Tutore", "Amministratore di sostegno", "Curatore" }
                 .Select(d => qualifiche.Single(q => q.Descrizione == d).Codice));
