@@ -26,15 +26,15 @@ namespace DichiarazioniOfflineWPF2017.Mediators
         public Window WinDialog
         {
             get { return _WinDialog; }
-            set
-            {
-                _WinDialog = value;
-                _WinDialog.DataContext = _vm;
-            }
+            set { _WinDialog = value; }
         }
 
+        /// <summary>
+        /// The DataContext is set here, after the director has given the view model its Item.
+        /// </summary>
         public bool? ShowDialog()
         {
+            WinDialog.DataContext = _vm;
             return WinDialog.ShowDialog();
         }
 

@@ -18,6 +18,8 @@ namespace DichiarazioniOfflineWPF2017.Model
     {
         public ICRIC_Frequenza()
         {
+            // The minor's declaration is always made by a parent or legal representative.
+            FlagPresRappLeg = true;
             AltroGenitoreRL = new RappresentanteLegale();
             Istituto = new Istituto();
             DecretoAffidamento = new DecretoAffidamento();
