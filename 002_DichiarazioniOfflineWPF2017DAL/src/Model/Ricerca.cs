@@ -16,7 +16,11 @@ namespace DichiarazioniOfflineWPF2017.Model
 
         public int AnnoEmissione { get; set; }
 
+        public string CodiceFiscale { get; set; }
+
         public string Cognome { get; set; }
+
+        public string Nome { get; set; }
 
         [XmlIgnore]
         public bool IsSelected { get; set; }
