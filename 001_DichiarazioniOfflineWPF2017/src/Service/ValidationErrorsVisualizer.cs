@@ -11,7 +11,7 @@ namespace DichiarazioniOfflineWPF2017.Service
         /// Shows the errors in a modal dialog, blocking until it closes; the director is then
         /// disposed.
         /// </summary>
-        public void Show(IEnumerable<ValidationError> errors, string context)
+        public void Show(IEnumerable<ValidationError> errors, string context = null)
         {
             using (ErrorViewerDialogDirector ev = new ErrorViewerDialogDirector(errors))
             {
