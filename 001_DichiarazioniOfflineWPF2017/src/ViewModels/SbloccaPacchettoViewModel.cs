@@ -175,14 +175,12 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
 
         public RelayCommand SbloccaPacchettoCommand { get; set; }
 
-        public RelayCommand ChiudiCommand { get; set; }
 
         void BindCommands()
         {
             using (TraceMonitor t = new TraceMonitor(System.Reflection.MethodBase.GetCurrentMethod()))
             {
                 SbloccaPacchettoCommand = new RelayCommand(OnSbloccaPacchettoCommand);
-                ChiudiCommand = new RelayCommand(OnChiudiCommand);
             }
         }
 
@@ -248,13 +246,6 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
             }
         }
 
-        void OnChiudiCommand(object param)
-        {
-            using (TraceMonitor t = new TraceMonitor(System.Reflection.MethodBase.GetCurrentMethod()))
-            {
-                OnCloseDialogCommand(null);
-            }
-        }
 
         #endregion
 

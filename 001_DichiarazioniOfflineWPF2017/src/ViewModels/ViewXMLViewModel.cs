@@ -1,5 +1,4 @@
 using DichiarazioniOfflineWPF2017.Base;
-using DichiarazioniOfflineWPF2017.Helpers;
 using DichiarazioniOfflineWPF2017.Mediators;
 
 namespace DichiarazioniOfflineWPF2017.ViewModels
@@ -15,18 +14,6 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
         private string _XmlSerializzato = string.Empty;
 
         private string _XmlTrasformato = string.Empty;
-
-        #endregion
-
-        #region Constructor
-
-        public ViewXMLViewModel() : base()
-        {
-            using (TraceMonitor t = new TraceMonitor(System.Reflection.MethodBase.GetCurrentMethod()))
-            {
-                ChiudiCommand = new RelayCommand(OnChiudiCommand);
-            }
-        }
 
         #endregion
 
@@ -66,18 +53,5 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
 
         #endregion
 
-        #region Commands
-
-        public RelayCommand ChiudiCommand { get; set; }
-
-        void OnChiudiCommand(object param)
-        {
-            using (TraceMonitor t = new TraceMonitor(System.Reflection.MethodBase.GetCurrentMethod()))
-            {
-                OnCloseDialogCommand(null);
-            }
-        }
-
-        #endregion
     }
 }
