@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using DichiarazioniOfflineWPF2017.BL;
 using DichiarazioniOfflineWPF2017.Enums;
 using DichiarazioniOfflineWPF2017.Helpers;
@@ -51,6 +52,8 @@ namespace DichiarazioniOfflineWPF2017.Tests
             ICRIC_Frequenza frequenza = DichiarazioniDalTests.Compila(new ICRIC_Frequenza(), "NRIPLA72A01H501L", 1, 1, 2, 0);
             frequenza.FlagPresRappLeg = true;
             frequenza.Anagrafica.RappresentanteLegale.CodiceFiscale = "RSSMRA80A01H501U";
+            frequenza.RicoveroAnnoPrecedente.InPassatoGratuito = true;
+            frequenza.RicoveroAnnoPrecedente.Periodi.Add(new Periodo { Dal = new DateTime(2016, 2, 1), Al = new DateTime(2016, 2, 20) });
             bl.ICRIC_FrequenzaInsert(frequenza);
 
             CreatePackageViewModel vm = new CreatePackageViewModel();
@@ -58,7 +61,11 @@ namespace DichiarazioniOfflineWPF2017.Tests
             Package pacchetto = Impacchetta(vm);
             string xml = vm.TransformXML(XMLUtils.ObjToXml<Package>(pacchetto));
             Assert.Equal(VALIDATION_RESULT.Valid, vm.ValidateTrasformed(xml));
-            Assert.Equal(4, System.Xml.Linq.XDocument.Parse(xml).Root.Elements("Dichiarazione").Count());
+            XElement[] dichiarazioni = XDocument.Parse(xml).Root.Elements("Dichiarazione").ToArray();
+            Assert.Equal(4, dichiarazioni.Length);
+            // Each declaration carries what was entered, e.g. the hospital-stay period, and one Stringa only.
+            Assert.Contains(dichiarazioni, d => d.Descendants("RicoveroAnnoPrecedente").Descendants("Dal").Any(x => x.Value.StartsWith("2016-02-01")));
+            Assert.All(dichiarazioni, d => Assert.Single(d.Descendants("Stringa")));
 
             string file = Path.Combine(Environment.CurrentDirectory, "PACCHETTO1.xml");
             FileUtils.WriteTextFile(file, xml);

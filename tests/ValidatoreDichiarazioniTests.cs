@@ -36,7 +36,8 @@ namespace DichiarazioniOfflineWPF2017.Tests
         [Fact]
         public void ValidaSingoloFile_PacchettoValido_GeneraIlFileDiTrasmissione()
         {
-            string report = Valida(Pacchetto(), out string esito);
+            // A comune outside the main cities (Pavia) is in the list of comuni.
+            string report = Valida(Pacchetto().Replace("<Provincia>RM</Provincia><Comune>H501", "<Provincia>PV</Provincia><Comune>G388"), out string esito);
             Assert.Equal("Valido", esito);
             Assert.Contains("Esito Corretto", report);
             Assert.True(File.Exists(Path.Combine(cartella, "Controllo", "Trasm", "P1.M6C")));

@@ -35,7 +35,7 @@ namespace ValidazioneDichRespInvCiv2017
                 this.settings.ValidationType = ValidationType.Schema;
                 this.settings.ValidationFlags |= XmlSchemaValidationFlags.ProcessInlineSchema;
                 // The parameterless constructor loads the V2 schema resource, while the path
-                // constructor loads V1, so the two instances validate against different schemas.
+                // constructor loads V1; both names hold the same schema file (InvCiv_2017_V1.xsd).
                 // Any failure here is swallowed, which leaves settings incomplete.
                 this.settings.Schemas.Add("", XmlReader.Create(assem.GetManifestResourceStream("ValidazioneDichRespInvCiv2017.InvCiv_2017_V2.xsd")));
                 this.settings.ValidationEventHandler += new System.Xml.Schema.ValidationEventHandler(settings_ValidationEventHandler);

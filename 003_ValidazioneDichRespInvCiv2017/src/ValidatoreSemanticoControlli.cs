@@ -28,7 +28,7 @@ namespace ValidazioneDichRespInvCiv2017
             foreach (XElement elemento in pacchetto.Elements())
             {
                 string chiave = elemento.Name.LocalName == "Fornitore" ? "Fornitore" : ((string)elemento.Element("Stringa") ?? string.Empty).Trim();
-                foreach (XElement indirizzo in elemento.Descendants().Where(x => x.Element("Comune") != null))
+                foreach (XElement indirizzo in elemento.Descendants().Where(x => x.Element("Comune") != null && !x.Ancestors("DatiDichiarazione").Any()))
                 {
                     string codice = ((string)indirizzo.Element("Comune")).Trim().ToUpper();
                     string provincia = ((string)indirizzo.Element("Provincia") ?? string.Empty).Trim().ToUpper();

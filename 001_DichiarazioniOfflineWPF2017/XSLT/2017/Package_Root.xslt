@@ -1,6 +1,7 @@
 <?xml version="1.0" encoding="utf-8"?>
 <!-- Turns the serialized Package into the transmission format of InvCiv_2017_V1.xsd:
-     one Pacchetto with the supplier and one Dichiarazione for each declaration of the four models. -->
+     one Pacchetto with the supplier and one Dichiarazione for each declaration of the four models,
+     which also carries the whole declaration as entered under DatiDichiarazione. -->
 <xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
   <xsl:output method="xml" indent="yes" omit-xml-declaration="yes" />
 
@@ -30,6 +31,8 @@
       <xsl:apply-templates mode="data" select="DataDecesso" />
       <xsl:apply-templates select="Anagrafica/Titolare/Residenza" />
       <xsl:apply-templates mode="campo" select="Contatto/Telefono" />
+      <!-- Stringa stays the only element of that name in a Dichiarazione: 003 reads the key from it. -->
+      <DatiDichiarazione><xsl:copy-of select="*[local-name() != 'Stringa']" /></DatiDichiarazione>
     </Dichiarazione>
   </xsl:template>
 
