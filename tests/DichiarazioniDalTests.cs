@@ -41,6 +41,7 @@ namespace DichiarazioniOfflineWPF2017.Tests
         private void VerificaBase(BaseDichiarazione letta, string cf)
         {
             Assert.Equal(cf, letta.Anagrafica.Titolare.CodiceFiscale);
+            Assert.Equal(cf, letta.Stringa.CodiceFiscale);
             Assert.Equal("ROSSI", letta.Anagrafica.Titolare.Cognome);
             // With a legal representative the holder's residence is not stored.
             Assert.Equal(letta.FlagPresRappLeg ? null : "H501", letta.Anagrafica.Titolare.Residenza.StatoPVComune.Comune);
@@ -104,7 +105,7 @@ namespace DichiarazioniOfflineWPF2017.Tests
         public void ACC_AS_PS_InseritaELetta_ConSoggiorniERicoveriDeiDueAnni()
         {
             ACC_AS_PS dich = Compila(new ACC_AS_PS(), "RSSMRA80A01H501U", 4, 3, 0, 2);
-            dich.SoggiorniAnnoCorrente.IsSoggiornoItalia = true;
+            dich.SoggiorniAnnoPrecedente.IsSoggiornoItalia = false;
             dich.SoggiorniAnnoCorrente.SoggiornoItalia = new Indirizzo { Via = "VIA TORINO 4" };
             dich.SoggiorniAnnoPrecedente.SoggiorniEstero.Add(new SoggiornoEstero { Indirizzo = new Indirizzo { Via = "RUE DE PARIS" }, Periodo = Periodo(5) });
             dich.SoggiorniAnnoPrecedente.SoggiorniEstero[0].Indirizzo.StatoPVComune.CodiceStato = "FR";
@@ -119,6 +120,8 @@ namespace DichiarazioniOfflineWPF2017.Tests
 
             ACC_AS_PS letta = Dal.ACC_AS_PS_Get(UltimoId(), 2017);
             VerificaBase(letta, "RSSMRA80A01H501U");
+            Assert.True(letta.SoggiorniAnnoCorrente.IsSoggiornoItalia);
+            Assert.False(letta.SoggiorniAnnoPrecedente.IsSoggiornoItalia);
             Assert.Equal("VIA TORINO 4", letta.SoggiorniAnnoCorrente.SoggiornoItalia.Via);
             Assert.Equal("FR", Assert.Single(letta.SoggiorniAnnoPrecedente.SoggiorniEstero).Indirizzo.StatoPVComune.CodiceStato);
             Assert.Equal("OSPEDALE A", Assert.Single(letta.DatiRicoveroAnnoInCorso.DatiRicoveriCaricoSSN).Istituto);

@@ -60,6 +60,22 @@ namespace DichiarazioniOfflineWPF2017.Tests
         }
 
         [Fact]
+        public void ICLAV_Step2_AnnoCorrenteChiestoSoloFinoA65Anni()
+        {
+            // The view model's DialogService field needs WPF: the validator gets it uninitialised.
+            ICLAV_ViewModel vm = (ICLAV_ViewModel)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(ICLAV_ViewModel));
+            ICLAV dich = new ICLAV { DataPresentazione = new DateTime(2017, 4, 12), Stringa = new Stringa() };
+            dich.Anagrafica.Titolare.DataNascita = new DateTime(1950, 1, 1);
+            dich.AttivitaLavPrecedente.FlagNoAttivita = true;
+            vm.Item = dich;
+            vm.CurrentStep = 1;
+            Assert.Empty(new ICLAV_Validator(vm).Validate(null));
+
+            dich.Anagrafica.Titolare.DataNascita = new DateTime(1960, 1, 1);
+            Assert.Equal("ATTIVITA' ANNO CORRENTE", Assert.Single(new ICLAV_Validator(vm).Validate(null)).FieldName);
+        }
+
+        [Fact]
         public void RicercaSbloccaValidator_SenzaCriteri_Errore()
         {
             RicercaSbloccaViewModel vm = new RicercaSbloccaViewModel { Item = new RicercaDichiarazionePars() };

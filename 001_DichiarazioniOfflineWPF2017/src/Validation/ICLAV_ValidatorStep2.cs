@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -26,6 +27,12 @@ namespace DichiarazioniOfflineWPF2017.Validation
                     if (sceltePrec[i] && !ap.PeriodiAttivitaLavorativa.Any(x => x.TipoAttivita == tipiPrec[i]))
                         yield return new ValidationError { FieldName = "ATTIVITA' ANNO PRECEDENTE", ErrorMessage = "Inserire almeno un periodo per ogni attività indicata." };
                 }
+
+                // The current year is asked only when the view lets the user fill it (ICLAV_View:
+                // holder at most 65 at the presentation date, or no birth date, and no sollecito).
+                DateTime? nascita = Model.Item.Anagrafica.Titolare.DataNascita;
+                if (Model.Item.Stringa.IsSollecito || (nascita.HasValue && (new DateTime(1, 1, 1) + (Model.Item.DataPresentazione - nascita.Value)).Year - 1 > 65))
+                    yield break;
 
                 AttivitaLavorativaAnnoCorrente ac = Model.Item.AttivitaLavCorrente;
                 bool[] scelteCorr = { ac.FlagHaPrestatoAutonoma, ac.FlagHaPrestatoDipendente, ac.FlagLegge68, ac.FlagPrestaAutonoma, ac.FlagPrestaDipendente, ac.FlagOccupato };

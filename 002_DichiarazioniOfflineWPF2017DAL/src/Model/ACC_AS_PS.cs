@@ -31,6 +31,8 @@ namespace DichiarazioniOfflineWPF2017.Model
     {
         public Soggiorni()
         {
+            // In Italy unless the user says otherwise: ACC_AS_PS_Get clears it only when no Italy address is stored.
+            IsSoggiornoItalia = true;
             SoggiornoItalia = new Indirizzo();
             SoggiorniEstero = new ObservableCollection<SoggiornoEstero>();
         }
