@@ -76,11 +76,15 @@ namespace DichiarazioniOfflineWPF2017.Tests
         }
 
         [Fact]
-        public void RicercaSbloccaValidator_SenzaCriteri_Errore()
+        public void RicercaSblocca_SenzaCriteri_Errore_AnnoDelCaricamentoNotificato()
         {
             RicercaSbloccaViewModel vm = new RicercaSbloccaViewModel { Item = new RicercaDichiarazionePars() };
             Assert.Single(new RicercaSbloccaValidator(vm).Validate(null));
-            vm.Item.AnnoEmissione = 2017;
+            // The window's year box hears the campaign year set when the window loads.
+            List<string> cambiati = new List<string>();
+            vm.Item.PropertyChanged += (sender, e) => cambiati.Add(e.PropertyName);
+            vm.OnWindowLoaded();
+            Assert.Equal(new[] { "AnnoEmissione" }, cambiati);
             Assert.Empty(new RicercaSbloccaValidator(vm).Validate(null));
         }
     }

@@ -33,19 +33,48 @@ namespace DichiarazioniOfflineWPF2017.Model
     }
 
     /// <summary>
-    /// Criteri di ricerca delle dichiarazioni; un codice fiscale vuoto non filtra.
+    /// Criteri di ricerca delle dichiarazioni; un codice fiscale vuoto non filtra. Ogni criterio
+    /// notifica le sue modifiche, così la finestra mostra quelli impostati dal view model.
     /// </summary>
     public class RicercaDichiarazionePars : BaseModel
     {
+        private int? _idTipoModello;
+        private string _codiceFiscale;
+        private int? _annoEmissione;
+
         public RicercaDichiarazionePars()
         {
             CodiceFiscale = string.Empty;
         }
 
-        public int? IdTipoModello { get; set; }
+        public int? IdTipoModello
+        {
+            get { return _idTipoModello; }
+            set
+            {
+                _idTipoModello = value;
+                NotifyPropertyChanged("IdTipoModello");
+            }
+        }
 
-        public string CodiceFiscale { get; set; }
+        public string CodiceFiscale
+        {
+            get { return _codiceFiscale; }
+            set
+            {
+                _codiceFiscale = value;
+                NotifyPropertyChanged("CodiceFiscale");
+            }
+        }
 
-        public int? AnnoEmissione { get; set; }
+        public int? AnnoEmissione
+        {
+            get { return _annoEmissione; }
+            set
+            {
+                _annoEmissione = value;
+                NotifyPropertyChanged("AnnoEmissione");
+            }
+        }
     }
 }
