@@ -2,7 +2,6 @@ namespace DichiarazioniOfflineWPF2017.Views
 {
     using DichiarazioniOfflineWPF2017.Mediators;
     using DichiarazioniOfflineWPF2017.Helpers;
-    using GalaSoft.MvvmLight.Messaging;
     using System;
     using System.Windows;
     /// <summary>
@@ -37,18 +36,6 @@ namespace DichiarazioniOfflineWPF2017.Views
 
         #endregion // Constructor
 
-        #region Messenger handling
-
-        /// <summary>
-        /// Receive subscribed-to messages
-        /// </summary>
-        /// <param name="msg">The message to process</param>
-        void NotificationMessageReceived(NotificationMessage msg)
-        {
-        }
-
-        #endregion // Messenger handling
-
         #region EH Window_Loaded
         /// <summary>
         /// Initialize data on window load
@@ -59,10 +46,6 @@ namespace DichiarazioniOfflineWPF2017.Views
         {
             using (TraceMonitor t = new TraceMonitor(System.Reflection.MethodBase.GetCurrentMethod()))
             {
-                Messenger.Default.Register<NotificationMessage>(
-                    this,
-                    this.NotificationMessageReceived);
-
                 // The acquirer part of the bottom bar is not needed here.
                 this.ctlBottomBar.IsAcquisitoreVisible = false;
             }
@@ -77,7 +60,6 @@ namespace DichiarazioniOfflineWPF2017.Views
         /// </summary>
         void IDisposable.Dispose()
         {
-            Messenger.Default.Unregister(this);
             if (_mediator != null)
                 _mediator.Dispose();
             _mediator = null;
