@@ -154,7 +154,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
         }
 
         /// <summary>
-        /// Fills display fields before a dialog is built. Failures are logged and not rethrown, so
+        /// Fills display fields and the reminder flag before a dialog is built. Failures are logged and not rethrown, so
         /// the dialog still opens with whatever fields were already set.
         /// </summary>
         private void SetUpBaseDichiarazione(BaseDichiarazione dich)
@@ -164,6 +164,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                 using (new TraceMonitor(MethodBase.GetCurrentMethod()))
                 {
                     dich.Acquisitore = this.Acquisitore;
+                    dich.Stringa.IsSollecito = dich.Stringa.AnnoEmissione == Properties.Settings.Default.AnnoCampagna - 1;
 
                     // Categoria must be set before the description is built, because the AS/PS
                     // branch appends it.
