@@ -75,11 +75,39 @@ namespace DichiarazioniOfflineWPF2017.Tests
         {
             File.WriteAllText(Path.Combine(cartella, "OK.xml"), Pacchetto());
             File.WriteAllText(Path.Combine(cartella, "KO.xml"), Pacchetto(anno: 2015));
+            File.WriteAllText(Path.Combine(cartella, "KW.xml"), Pacchetto(anno: 2015).Replace("<Provincia>RM", "<Provincia>MI"));
             new ValidatoreDichiarazioni(cartella).Valida();
+            Assert.True(File.Exists(Path.Combine(cartella, "Controllo", "ElabConErrori", "KW.xml")));
+            Assert.False(File.Exists(Path.Combine(cartella, "KW.xml")));
             Assert.True(File.Exists(Path.Combine(cartella, "Controllo", "Elab", "OK.xml")));
             Assert.True(File.Exists(Path.Combine(cartella, "Controllo", "Trasm", "OK.M6C")));
             Assert.True(File.Exists(Path.Combine(cartella, "Controllo", "ElabConErrori", "KO.xml")));
             Assert.Contains("S01 |", File.ReadAllText(Path.Combine(cartella, "Controllo", "Esito", "KO.txt")));
+        }
+
+        [Fact]
+        public void FileBloccati_NessunaEccezioneENessunEsitoCorretto()
+        {
+            string xml = Path.Combine(cartella, "P1.xml");
+            File.WriteAllText(xml, Pacchetto());
+            using (File.Open(xml, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                new ValidatoreDichiarazioni(cartella).Valida();
+            Assert.True(File.Exists(xml));
+
+            // A package of the same name still open elsewhere: no package, no success.
+            Directory.CreateDirectory(Path.Combine(cartella, "Controllo", "Trasm"));
+            string esito;
+            using (File.Open(Path.Combine(cartella, "Controllo", "Trasm", "P1.M6C"), FileMode.Create, FileAccess.ReadWrite, FileShare.None))
+                Assert.DoesNotContain("Esito Corretto", Valida(Pacchetto(), out esito));
+            Assert.Equal("ErroriBloccanti", esito);
+        }
+
+        [Fact]
+        public void ValidaXMLStream_ErroreDiAttributo_PoiPacchettoValido()
+        {
+            ValidatoreDichiarazioni validatore = new ValidatoreDichiarazioni();
+            Assert.False(validatore.ValidaXMLStream(Pacchetto().Replace("TipoCampagna=\"1\"", "TipoCampagna=\"3\"")));
+            Assert.True(validatore.ValidaXMLStream(Pacchetto()));
         }
     }
 }

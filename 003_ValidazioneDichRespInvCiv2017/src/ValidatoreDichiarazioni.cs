@@ -131,8 +131,9 @@ namespace ValidazioneDichRespInvCiv2017
                     while (reader.Read())
                     {
                         
-                        // This reads the element's appinfo error code at end elements, so a later
-                        // pattern error can be reported with it.
+                        // At an end element without an appinfo code the captured code is cleared, so
+                        // a pattern error on a start element is reported with its own message and not
+                        // with an earlier element's code.
                         if (string.IsNullOrEmpty(SchemaDichiarazioniInfo.GetAppInfoErrore(reader)) && reader.NodeType == XmlNodeType.EndElement)
                         {
                             appInfoErrore = SchemaDichiarazioniInfo.GetAppInfoErrore(reader);
@@ -205,7 +206,7 @@ namespace ValidazioneDichRespInvCiv2017
                             }
                         }
                         // Files with blocking errors go to ElabConErrori and get no transmission
-                        // package.
+                        // package, with or without warnings.
                         System.IO.File.Copy(xmlf, errorPath + System.IO.Path.GetFileName(xmlf), true);
                         System.IO.File.Delete(xmlf);
                     }
@@ -262,7 +263,8 @@ namespace ValidazioneDichRespInvCiv2017
                                 }
                             }
                         }
-
+                        System.IO.File.Copy(xmlf, errorPath + System.IO.Path.GetFileName(xmlf), true);
+                        System.IO.File.Delete(xmlf);
                     }
 
                     // This overwrites the empty report that createFile made at the start of the
@@ -318,7 +320,7 @@ namespace ValidazioneDichRespInvCiv2017
                 }
                 finally
                 {
-                    reader.Close();
+                    if (reader != null) reader.Close();
                 }
             }
         }
@@ -529,6 +531,7 @@ namespace ValidazioneDichRespInvCiv2017
                     w.Close();
                     w.Dispose();
                     erroreValidazione = erroreValidazione + ioex.Message;
+                    statoValidazione = Utility.StatoValidazione.ErroriBloccanti;
                 }
                 catch (Exception eex)
                 {
@@ -556,7 +559,7 @@ namespace ValidazioneDichRespInvCiv2017
                 }
                 finally
                 {
-                    reader.Close();
+                    if (reader != null) reader.Close();
                 }
             }
 
@@ -570,6 +573,8 @@ namespace ValidazioneDichRespInvCiv2017
             try
             {
                 erroreValidazione = string.Empty;
+                statoValidazione = Utility.StatoValidazione.Valido;
+                chiaveDichiarazione = string.Empty;
                 // The ASCII round trip turns every non-ASCII character into '?' before parsing.
                 System.Text.ASCIIEncoding ascii = new System.Text.ASCIIEncoding();
                 Byte[] encodedBytes = ascii.GetBytes(xml);
@@ -578,8 +583,6 @@ namespace ValidazioneDichRespInvCiv2017
                 do
                 {
                 } while (reader.Read());
-                // statoValidazione is not reset in this method, so the result also reflects the
-                // state left by earlier calls.
                 return statoValidazione == Utility.StatoValidazione.Valido;
             }
             catch (Exception)
@@ -617,12 +620,13 @@ namespace ValidazioneDichRespInvCiv2017
             }
             catch (Exception ex)
             {
-                // On failure the report holds the exception message, but the caller's later write
-                // replaces it.
+                // On failure the report holds the exception message, and the caller reports the
+                // error in place of the package.
                 StreamWriter w = new StreamWriter(responseFileName);
                 w.Write(ex.Message);
                 w.Close();
                 w.Dispose();
+                throw;
             }
         }
 
