@@ -85,6 +85,10 @@ namespace DichiarazioniOfflineWPF2017.Tests
         [Fact]
         public void ICLAV_InseritaELetta_ConAttivitaDeiDueAnni()
         {
+            AnagraficaFornitore fornitore = new AnagraficaFornitore { IdTipoFornitore = 2, IdTipoDomiciliazione = 1, IdTipoCFPIva = 2 };
+            fornitore.Indirizzo.Via = "VIA ROMA 1";
+            fornitore.Indirizzo.Cap = "00100";
+            Assert.True(Dal.AnagraficaFornitoreInsert(fornitore));
             ICLAV dich = Compila(new ICLAV(), "RSSMRA80A01H501U", 2, 1, 0, 0);
             dich.AttivitaLavCorrente.FlagHaPrestatoDipendente = true;
             dich.AttivitaLavCorrente.PeriodiAttivitaLavorativa.Add(new PeriodoAttivitaLavorativaCorrente { TipoAttivita = ModelEnum.TIPOLOGIA_ATTIVITALAVORATIVA_CORRENTE.HA_SVOLTO_ATTIVITA_DIPENDENTE, Importo = 1234.5m, Dal = new DateTime(2017, 1, 1), Al = new DateTime(2017, 2, 1) });
@@ -94,6 +98,8 @@ namespace DichiarazioniOfflineWPF2017.Tests
 
             ICLAV letta = Dal.ICLAV_Get(UltimoId(), 2017);
             VerificaBase(letta, "RSSMRA80A01H501U");
+            Assert.Equal("VIA ROMA 1", letta.AnagraficaFornitore.Indirizzo.Via);
+            Assert.Equal("00100", letta.AnagraficaFornitore.Indirizzo.Cap);
             PeriodoAttivitaLavorativaCorrente corrente = Assert.Single(letta.AttivitaLavCorrente.PeriodiAttivitaLavorativa);
             Assert.Equal(ModelEnum.TIPOLOGIA_ATTIVITALAVORATIVA_CORRENTE.ATTIVITA_LAV_DIPENDENTE, corrente.TipoAttivita);
             Assert.Equal(1234.5m, corrente.Importo);
@@ -171,6 +177,12 @@ namespace DichiarazioniOfflineWPF2017.Tests
             Assert.Equal("ISTITUTO COMPRENSIVO", letta.Istituto.Denominazione);
             Assert.Equal("069876543", letta.Istituto.Contatto.Telefono);
             Assert.Single(letta.RicoveroAnnoPrecedente.Periodi);
+
+            // A guardian (role 3) also has the custody decree stored.
+            ICRIC_Frequenza tutore = Frequenza("VRDLGU75B02F205X");
+            tutore.Anagrafica.RappresentanteLegale.IdInQualitaDi = 3;
+            Assert.True(Dal.ICRIC_FrequenzaInsert(tutore));
+            Assert.Equal("D1", Dal.ICRIC_FrequenzaGet(UltimoId(), 2017).DecretoAffidamento.Numero);
         }
 
         [Fact]
@@ -199,6 +211,7 @@ namespace DichiarazioniOfflineWPF2017.Tests
             Assert.Equal("ROSSI", trovata.Cognome);
             Assert.Empty(Dal.DichiarazioneRicerca(2, "RSSMRA80A01H501U", 2016));
             Assert.Equal(2, Dal.DichiarazioneRicerca(null, "RSSMRA80A01H501U", null).Count);
+            Assert.Equal(3, Dal.DichiarazioneRicerca(null, null, 2017).Count);
         }
 
         [Fact]

@@ -446,10 +446,10 @@ namespace DichiarazioniOfflineWPF2017.DAL
                     sb.Append(string.Format(" WHERE IdTipoModello = {0}", IdTipoModello.Value));
                     // AND is added here only when a fiscal-code clause will follow. When only the
                     // year follows, its own branch adds the AND.
-                    if (CodiceFiscale != string.Empty) sb.Append(" AND ");
+                    if (!String.IsNullOrEmpty(CodiceFiscale)) sb.Append(" AND ");
                 }
 
-                if (CodiceFiscale != string.Empty)
+                if (!String.IsNullOrEmpty(CodiceFiscale))
                 {
                     if (IdTipoModello == null) sb.Append(" WHERE ");
                     sb.Append("Titolare.CodiceFiscale = @CodiceFiscale");
@@ -457,9 +457,6 @@ namespace DichiarazioniOfflineWPF2017.DAL
 
                 if (AnnoEmissione != null)
                 {
-                    // This test uses IsNullOrEmpty, while the checks above compare against
-                    // string.Empty. A null CodiceFiscale therefore counts as present above but as
-                    // absent here.
                     if (IdTipoModello == null && String.IsNullOrEmpty(CodiceFiscale)) sb.Append(" WHERE ");
                     else sb.Append(" AND ");
                     sb.Append(string.Format("AnnoEmissione = '{0}'", AnnoEmissione.Value));
@@ -846,6 +843,7 @@ namespace DichiarazioniOfflineWPF2017.DAL
                 int? idDocumentoAltroGen = null;
                 int idRicoveroPrec = -1;
                 int idRicoveroCorr = -1;
+                int idInQualitaDi = item.Anagrafica.RappresentanteLegale.IdInQualitaDi;
 
                 idDichiarazione = BaseDichiarazioneInsert(item);
                 // A document is stored only for IdTipoCfPIva 1. Other types skip it and the
@@ -876,8 +874,8 @@ namespace DichiarazioniOfflineWPF2017.DAL
                     idIstituto = IstitutoInsert(item.Istituto);
 
                 // A custody decree is stored only for IdInQualitaDi above 2. This is the model
-                // value, because this method does not shift it.
-                if (item.Anagrafica.RappresentanteLegale.IdInQualitaDi > 2)
+                // value, read before the base insert shifts it.
+                if (idInQualitaDi > 2)
                 {
                     DynamicParameters paramDecreto = new DynamicParameters(
                                                      new
@@ -935,7 +933,7 @@ namespace DichiarazioniOfflineWPF2017.DAL
                                                 if (ind != null) forn.Indirizzo = ind;
                                                 if (cont != null) forn.Contatto = cont;
                                                 return forn;
-                                            }, splitOn: "Provincia, Telefono").FirstOrDefault();
+                                            }, splitOn: "Via, Telefono").FirstOrDefault();
 
                 dichiarazione.Contatto = Connection.Query<Contatto>(GetCommand("cmdContattoGet"), new
                 {
