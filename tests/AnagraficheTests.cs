@@ -38,6 +38,7 @@ namespace DichiarazioniOfflineWPF2017.Tests
         public void AnagraficaFornitoreValidator_PartitaIvaDiUndiciCifre()
         {
             Assert.Empty(ErroriFornitore("01234567897"));
+            Assert.Single(ErroriFornitore(null));
             Assert.Equal(new[] { "Inserire una partita iva valida." }, ErroriFornitore("0123456789A"));
         }
     }

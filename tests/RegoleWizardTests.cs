@@ -39,12 +39,36 @@ namespace DichiarazioniOfflineWPF2017.Tests
         [Fact]
         public void ACC_AS_PS_RicoveroSSN_SenzaDataDecesso_PeriodoOltreLaPresentazione()
         {
-            ACC_AS_PS_Validator validator = new ACC_AS_PS_Validator(new ACC_AS_PS_ViewModel());
+            ACC_AS_PS_Validator validator = new ACC_AS_PS_Validator(new ACC_AS_PS_ViewModel { Item = new ACC_AS_PS { DataPresentazione = Presentazione, Stringa = new Stringa() } });
             RicoveroACCASPS ricovero = new RicoveroACCASPS { Istituto = "OSPEDALE A", DataInizio = new DateTime(2017, 5, 1), DataFine = new DateTime(2017, 5, 10) };
             Assert.Empty(validator.ValidateRicoveroSSN(Presentazione, 2017, ricovero, new List<RicoveroACCASPS>(), new List<SoggiornoEstero>(), true, false));
 
+            // Death on the last day of the stay; stays and a stay abroad that enclose another.
+            Assert.Empty(validator.ValidateRicoveroSSN(Presentazione, 2017, ricovero, new List<RicoveroACCASPS>(), new List<SoggiornoEstero>(), true, false, ricovero.DataFine));
+            RicoveroACCASPS interno = new RicoveroACCASPS { DataInizio = new DateTime(2017, 5, 5), DataFine = new DateTime(2017, 5, 8) };
+            Assert.Single(validator.ValidateRicoveroSSN(Presentazione, 2017, ricovero, new List<RicoveroACCASPS> { interno }, new List<SoggiornoEstero>(), true, false));
+            Assert.Single(validator.ValidateRicoveroSSN(Presentazione, 2017, ricovero, new List<RicoveroACCASPS>(), new List<SoggiornoEstero> { new SoggiornoEstero { Periodo = Periodo(5, 5, 5, 8) } }, true, false));
+            Assert.Contains(validator.ValidateSoggiornoEstero(new Indirizzo(), Periodo(5, 1, 5, 10), new ObservableCollection<Periodo>(), new List<RicoveroACCASPS> { interno }, 2017, true, false), e => e.FieldName == "PERIODO ERRATO");
+
             ricovero.DataFine = new DateTime(2017, 7, 10);
             Assert.NotEmpty(validator.ValidateRicoveroSSN(Presentazione, 2017, ricovero, new List<RicoveroACCASPS>(), new List<SoggiornoEstero>(), true, false));
+        }
+
+        [Fact]
+        public void Frequenza_PeriodiCheNeRacchiudonoUnAltro()
+        {
+            Frequenza_ViewModel vm = (Frequenza_ViewModel)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(Frequenza_ViewModel));
+            vm.Item = new ICRIC_Frequenza { DataPresentazione = Presentazione, Stringa = new Stringa { AnnoEmissione = 2017 } };
+            vm.Item.RicoveroAnnoCorrente.Periodi.Add(Periodo(4, 5, 4, 8));
+            vm.Item.RicoveroAnnoPrecedente.Periodi.Add(Periodo(4, 5, 4, 8, 2016));
+            Frequenza_Validator validator = new Frequenza_Validator(vm);
+            Assert.Single(validator.ValidatePeriodoRicoveroCorr(Presentazione, 2017, new DateTime(2017, 4, 1), new DateTime(2017, 4, 10), true, false));
+            Assert.Single(validator.ValidatePeriodoRicoveroPrec(new DateTime(2016, 4, 1), new DateTime(2016, 4, 10)));
+            // An ongoing stay since March encloses the April period.
+            vm.Item.RicoveroAnnoCorrente.AttualmenteRicoverato = true;
+            vm.Item.RicoveroAnnoCorrente.DataAttualRicovero = new DateTime(2017, 3, 1);
+            vm.CurrentStep = 2;
+            Assert.Single(validator.Validate(null));
         }
 
         [Fact]

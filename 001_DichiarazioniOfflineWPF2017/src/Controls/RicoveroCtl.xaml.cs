@@ -66,10 +66,12 @@ namespace DichiarazioniOfflineWPF2017.Controls
                 // gives 01/01/2016 to 31/01/2016.
                 Dal = new DateTime(_AnnoRiferimento, 1, 1);
                 Al = new DateTime(_AnnoRiferimento, 1, 31);
-                // The text only ever switches to the present tense; a later non-current year
-                // leaves it as it is.
+                // The text is in the present tense for the current year and in the past tense
+                // for any other year.
                 if (DateTime.Now.Year == _AnnoRiferimento)
                     NoRicoveroGratuitoText = "Non è ricoverato a titolo gratuito";
+                else
+                    NoRicoveroGratuitoText = "Non è stato ricoverato a titolo gratuito";
 
                 NotifyPropertyChanged("AnnoRiferimento");
             }

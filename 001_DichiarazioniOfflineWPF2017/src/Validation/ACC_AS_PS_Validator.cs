@@ -125,10 +125,10 @@ namespace DichiarazioniOfflineWPF2017.Validation
                     // already reported by ValidatePeriodoRicovero.
                     if (ricovero.DataInizio != null && ricovero.DataFine != null)
                     {
-                        // A collision is reported when either the start or the end of the new stay
-                        // falls inside an existing stay, as judged by IsBetween.
-                        if (ValidationUtils.IsBetween(ricovero.DataInizio.Value, r.DataInizio.Value, r.DataFine.Value) ||
-                            ValidationUtils.IsBetween(ricovero.DataFine.Value, r.DataInizio.Value, r.DataFine.Value))
+                        // A collision is reported when the new stay and an existing stay share at
+                        // least one day, both bounds included.
+                        if (ricovero.DataInizio.Value <= r.DataFine.Value &&
+                            ricovero.DataFine.Value >= r.DataInizio.Value)
                         {
                             yield return new ValidationError()
                             {
@@ -148,8 +148,8 @@ namespace DichiarazioniOfflineWPF2017.Validation
                 {
                     if (ricovero.DataInizio != null && ricovero.DataFine != null)
                     {
-                        if (ValidationUtils.IsBetween(ricovero.DataInizio.Value, r.Periodo.Dal.Value, r.Periodo.Al.Value) ||
-                            ValidationUtils.IsBetween(ricovero.DataFine.Value, r.Periodo.Dal.Value, r.Periodo.Al.Value))
+                        if (ricovero.DataInizio.Value <= r.Periodo.Al.Value &&
+                            ricovero.DataFine.Value >= r.Periodo.Dal.Value)
                         {
                             yield return new ValidationError()
                             {
@@ -216,8 +216,8 @@ namespace DichiarazioniOfflineWPF2017.Validation
                     if (periodo.Dal == null || periodo.Al == null)
                         break;
 
-                    if (ValidationUtils.IsBetween(periodo.Dal.Value, r.DataInizio.Value, r.DataFine.Value) ||
-                        ValidationUtils.IsBetween(periodo.Al.Value, r.DataInizio.Value, r.DataFine.Value))
+                    if (periodo.Dal.Value <= r.DataFine.Value &&
+                        periodo.Al.Value >= r.DataInizio.Value)
                     {
                         yield return new ValidationError()
                         {
@@ -295,11 +295,11 @@ namespace DichiarazioniOfflineWPF2017.Validation
                 {
                     #region -- Check data decesso compresa nel periodo del ricovero--
 
-                    if (DataDecesso != null && (DataDecesso <= ricovero.DataInizio.Value || DataDecesso <= ricovero.DataFine.Value))
+                    if (DataDecesso != null && DataDecesso.Value.Date < ricovero.DataFine.Value.Date)
                         yield return new ValidationError()
                         {
                             FieldName = "PERIODO ERRATO",
-                            ErrorMessage = string.Format("La data di decesso {0} è successiva al periodo.", DataDecesso.Value.ToShortDateString())
+                            ErrorMessage = string.Format("La data di decesso {0} è antecedente alla fine del periodo.", DataDecesso.Value.ToShortDateString())
                         };
                     #endregion
 
@@ -336,7 +336,7 @@ namespace DichiarazioniOfflineWPF2017.Validation
                         yield return new ValidationError()
                         {
                             FieldName = "PERIODO ERRATO",
-                            ErrorMessage = string.Format("La data di inizio del periodo non può essere antecedente a {0}", DataInizioPeriodo)
+                            ErrorMessage = string.Format("La data di inizio del periodo non può essere antecedente a {0}", DataInizioPeriodo.ToShortDateString())
                         };
 
                     #endregion

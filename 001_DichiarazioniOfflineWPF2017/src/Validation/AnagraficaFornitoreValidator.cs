@@ -60,9 +60,9 @@ namespace DichiarazioniOfflineWPF2017.Validation
                         ErrorMessage = "Inserire almeno un contatto telefonico."
                     };
 
-                // Everything below, including the postal code, runs only when CodFiscPIva differs
-                // from the empty string. An empty value skips all of these checks.
-                if (Model.Item.CodFiscPIva != string.Empty)
+                // Everything below, including the postal code, runs only when CodFiscPIva is
+                // filled in. A null or empty value skips all of these checks.
+                if (!string.IsNullOrEmpty(Model.Item.CodFiscPIva))
                 {
                     // controllo partita iva
                     if (Model.Item.IdTipoCFPIva == 2)
@@ -129,10 +129,9 @@ namespace DichiarazioniOfflineWPF2017.Validation
 
                     // cap
                     if (!string.IsNullOrEmpty(Model.Item.Indirizzo.Cap))
-                        if (Model.Item.Indirizzo.Cap.Length != 5)
+                        if (Model.Item.Indirizzo.Cap.Length != 5 || !ValidationUtils.IsNumeric(Model.Item.Indirizzo.Cap))
                         {
-                            // Only the length is checked. An empty postal code passes, and any
-                            // five characters are accepted, digits or not.
+                            // An empty postal code passes; otherwise it must be five digits.
                             yield return new ValidationError
                             {
                                 FieldName = "ANAGRAFICA",

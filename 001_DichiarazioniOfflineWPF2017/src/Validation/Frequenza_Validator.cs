@@ -133,7 +133,7 @@ namespace DichiarazioniOfflineWPF2017.Validation
                 }
                 else if (dal < DataInizioAnnoAttivita.Date)
                 {
-                    yield return new ValidationError { FieldName = "PERIODO ERRATO", ErrorMessage = string.Format("La data di inizio del periodo non può essere antecedente a {0}", DataInizioAnnoAttivita) };
+                    yield return new ValidationError { FieldName = "PERIODO ERRATO", ErrorMessage = string.Format("La data di inizio del periodo non può essere antecedente a {0}", DataInizioAnnoAttivita.ToShortDateString()) };
                 }
 
                 #endregion
@@ -144,12 +144,12 @@ namespace DichiarazioniOfflineWPF2017.Validation
                 #region Controllo se le date inserite sono sovrapposte tra loro
 
                 // The overlap check is outside the chain and runs even when a range error was
-                // already yielded. A match is a new start or new end falling inside an existing
-                // period. Both bounds are inclusive: an existing period ending on day 10 and a new
-                // one starting on day 10 count as overlapping.
+                // already yielded. A match is a new period sharing at least one day with an
+                // existing period. Both bounds are inclusive: an existing period ending on day 10
+                // and a new one starting on day 10 count as overlapping.
                 foreach (Periodo item in Model.Item.RicoveroAnnoCorrente.Periodi)
                 {
-                    if ((dal >= item.Dal && dal <= item.Al) || (al >= item.Dal && al <= item.Al))
+                    if (dal <= item.Al && al >= item.Dal)
                     {
                         yield return new ValidationError { FieldName = "PERIODO SOVRAPPOSTO", ErrorMessage = "Le date selezionate individuano periodi sovrapposti a quelli precedentemente inseriti." };
                         // Stops at the first match, so at most one overlap error is returned
@@ -193,7 +193,7 @@ namespace DichiarazioniOfflineWPF2017.Validation
                 // single-error rule as the current-year variant.
                 foreach (Periodo item in Model.Item.RicoveroAnnoPrecedente.Periodi)
                 {
-                    if ((dal >= item.Dal && dal <= item.Al) || (al >= item.Dal && al <= item.Al))
+                    if (dal <= item.Al && al >= item.Dal)
                     {
                         yield return new ValidationError { FieldName = "PERIODO SOVRAPPOSTO", ErrorMessage = "Le date selezionate individuano periodi sovrapposti a quelli precedentemente inseriti." };
                         break;
@@ -507,9 +507,9 @@ namespace DichiarazioniOfflineWPF2017.Validation
                     //validazione del cap
                     if (Model.Item.AltroGenitoreRL.IndirizzoResidenza.StatoPVComune.CodiceStato == "I")
                     {
-                        // For Italian addresses, only a cap longer than five characters is flagged
-                        // here.
-                        if (Model.Item.AltroGenitoreRL.IndirizzoResidenza.Cap.Length > 5)
+                        // For Italian addresses, a cap that is missing or not five characters long is
+                        // flagged here.
+                        if (string.IsNullOrEmpty(Model.Item.AltroGenitoreRL.IndirizzoResidenza.Cap) || Model.Item.AltroGenitoreRL.IndirizzoResidenza.Cap.Length != 5)
                         {
                             yield return new ValidationError { FieldName = "INDIRIZZO DI RESIDENZA - ALTRO GENITORE", ErrorMessage = "Inserire un cap di cinque cifre." };
                         }
@@ -544,7 +544,7 @@ namespace DichiarazioniOfflineWPF2017.Validation
 
                 if (Model.Item.AltroGenitoreRL.DocumentoRiconoscimento.DataRilascio > Model.Item.DataPresentazione)
                 {
-                    yield return new ValidationError { FieldName = "DOCUMENTO DI RICONOSCIMENTO", ErrorMessage = "Il documento è stato rilasciato successivamente alla data di presentazione." };
+                    yield return new ValidationError { FieldName = "DOCUMENTO DI RICONOSCIMENTO - ALTRO GENITORE", ErrorMessage = "Il documento è stato rilasciato successivamente alla data di presentazione." };
                 }
 
                 if (Model.Item.AltroGenitoreRL.DocumentoRiconoscimento.DataScadenza < Model.Item.DataPresentazione)
@@ -645,12 +645,12 @@ namespace DichiarazioniOfflineWPF2017.Validation
                     #region Controllo se le date inserite sono sovrapposte tra loro
 
                     // The ongoing stay is treated as running from DataAttualRicovero to
-                    // DataPresentazione, and an error is raised when either endpoint falls inside
-                    // a listed period. If DataAttualRicovero is null, its lifted comparisons are
-                    // false and only the presentation date is tested.
+                    // DataPresentazione, and an error is raised when it shares at least one day
+                    // with a listed period. If DataAttualRicovero is null, only the presentation
+                    // date is tested.
                     foreach (Periodo item in Model.Item.RicoveroAnnoCorrente.Periodi)
                     {
-                        if ((Model.Item.RicoveroAnnoCorrente.DataAttualRicovero >= item.Dal && Model.Item.RicoveroAnnoCorrente.DataAttualRicovero <= item.Al) || (Model.Item.DataPresentazione >= item.Dal && Model.Item.DataPresentazione <= item.Al))
+                        if ((Model.Item.RicoveroAnnoCorrente.DataAttualRicovero ?? Model.Item.DataPresentazione) <= item.Al && Model.Item.DataPresentazione >= item.Dal)
                         {
                             yield return new ValidationError { FieldName = "PERIODO SOVRAPPOSTO", ErrorMessage = "Le date di attuale ricovero si sovrappongono ai periodi di ricovero inseriti." };
                             // At most one overlap error is reported.

@@ -187,11 +187,11 @@ namespace DichiarazioniOfflineWPF2017.Validation
                         {
                             yield return new ValidationError { FieldName = "RESIDENZA DICHIARANTE", ErrorMessage = ValidationResult.ErrorMessage };
                         }
-                        // For country code "I", only an empty postal code or one longer than five
-                        // characters is rejected here. For example, "001234" fails.
+                        // For country code "I", an empty postal code or one not five characters
+                        // long is rejected here. For example, "001234" and "001" fail.
                         if (((BaseDichiarazione)Model.Item).Anagrafica.Titolare.Residenza.StatoPVComune.CodiceStato == "I" &&
                             (string.IsNullOrEmpty(((BaseDichiarazione)Model.Item).Anagrafica.Titolare.Residenza.Cap) ||
-                            ((BaseDichiarazione)Model.Item).Anagrafica.Titolare.Residenza.Cap.Length > 5))
+                            ((BaseDichiarazione)Model.Item).Anagrafica.Titolare.Residenza.Cap.Length != 5))
                         {
                             yield return new ValidationError { FieldName = "RESIDENZA DICHIARANTE", ErrorMessage = "CAP errato, inserire un cap di cinque cifre." };
                         }

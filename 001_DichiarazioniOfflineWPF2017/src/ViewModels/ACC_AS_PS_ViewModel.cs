@@ -339,7 +339,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
             {
                 using (TraceMonitor t = new TraceMonitor(System.Reflection.MethodBase.GetCurrentMethod()))
                 {
-                    // When the insert returns false, no message is shown and the dialog stays open
+                    // When the insert returns false, an error is shown and the dialog stays open
                     // with its data.
                     if (DichiarazioniBL.ACC_AS_PS_Insert(Item))
                     {
@@ -353,6 +353,8 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                             OnCloseDialogCommand(null);
                         }
                     }
+                    else
+                        DialogService.ShowMessageBox("Non è stato possibile salvare la dichiarazione.", "SALVA DICHIARAZIONE", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
             catch (Exception ex)
@@ -947,10 +949,14 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                             case DialogState.MODIFICA:
                                 if (DialogService.ShowMessageBox("Confermi la cancellazione della dichiarazione?", "CANCELLA DICHIARAZIONE", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                                 {
-                                    // After the confirmation, the message is shown and
+                                    // After a successful delete, the message is shown and
                                     // IsEditComplete is set before the dialog closes, so the
                                     // caller sees the edit as completed.
-                                    DichiarazioneDelete();
+                                    if (!DichiarazioneDelete())
+                                    {
+                                        DialogService.ShowMessageBox("Non è stato possibile cancellare la dichiarazione.", "CANCELLA DICHIARAZIONE", MessageBoxButton.OK, MessageBoxImage.Error);
+                                        break;
+                                    }
                                     DialogService.ShowMessageBox("Cancellazione dichiarazione eseguita.", "CANCELLA DICHIARAZIONE", MessageBoxButton.OK, MessageBoxImage.Information);
                                     IsEditComplete = true;
                                     OnCloseDialogCommand(null);

@@ -341,7 +341,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
             {
                 using (TraceMonitor trace = new TraceMonitor(MethodInfo.GetCurrentMethod()))
                 {
-                    // A false result from the insert shows no message and leaves the dialog open.
+                    // A false result from the insert shows an error and leaves the dialog open.
                     // On success the saved declaration is printed before the dialog closes.
                     if (DichiarazioniBL.ICRIC_AccompagnamentoInsert(Item))
                     {
@@ -353,6 +353,9 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                         IsEditComplete = true;
                         OnCloseDialogCommand(null);
                     }
+                    else
+                        DialogService.ShowMessageBox("Non è stato possibile salvare la dichiarazione.",
+                            "SALVA DICHIARAZIONE", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
             catch (Exception ex)
@@ -459,7 +462,12 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                                 if (DialogService.ShowMessageBox("Confermi la cancellazione della dichiarazione?",
                                     "CANCELLA DICHIARAZIONE", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                                 {
-                                    DichiarazioneDelete();
+                                    if (!DichiarazioneDelete())
+                                    {
+                                        DialogService.ShowMessageBox("Non è stato possibile cancellare la dichiarazione.",
+                                            "CANCELLA DICHIARAZIONE", MessageBoxButton.OK, MessageBoxImage.Error);
+                                        break;
+                                    }
                                     DialogService.ShowMessageBox("Cancellazione dichiarazione eseguita.",
                                         "CANCELLA DICHIARAZIONE", MessageBoxButton.OK, MessageBoxImage.Information);
 

@@ -695,12 +695,14 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                         {
                             DialogService.ShowMessageBox("Salvataggio dichiarazione eseguito correttamente.", "SALVA DICHIARAZIONE", MessageBoxButton.OK, MessageBoxImage.Information);
                             // Printing happens before IsEditComplete is set and the dialog is
-                            // closed. If the insert returns false, nothing is shown and the dialog
+                            // closed. If the insert returns false, an error is shown and the dialog
                             // stays open.
                             OnStampa(null);
                             IsEditComplete = true;
                             OnCloseDialogCommand(null);
                         }
+                        else
+                            DialogService.ShowMessageBox("Non è stato possibile salvare la dichiarazione.", "SALVA DICHIARAZIONE", MessageBoxButton.OK, MessageBoxImage.Error);
                     }                    
                 }
             }
@@ -843,7 +845,11 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                             case DialogState.MODIFICA:
                                 if (DialogService.ShowMessageBox("Confermi la cancellazione della dichiarazione?", "CANCELLA DICHIARAZIONE", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                                 {
-                                    DichiarazioneDelete();
+                                    if (!DichiarazioneDelete())
+                                    {
+                                        DialogService.ShowMessageBox("Non è stato possibile cancellare la dichiarazione.", "CANCELLA DICHIARAZIONE", MessageBoxButton.OK, MessageBoxImage.Error);
+                                        break;
+                                    }
                                     DialogService.ShowMessageBox("Cancellazione dichiarazione eseguita.", "CANCELLA DICHIARAZIONE", MessageBoxButton.OK, MessageBoxImage.Information);
                                     IsEditComplete = true;
                                     OnCloseDialogCommand(null);

@@ -453,7 +453,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels {
             using (var mon = new TraceMonitor(MethodBase.GetCurrentMethod())) {
                 // The key is read from Sender, not from the notification text, and is upper-cased
                 // so matching ignores case.
-                switch (msg.Sender.ToString().ToUpper()) {
+                switch (msg.Sender?.ToString().ToUpper()) {
                     case "HUBPAGEVIEW_LOADED":
                         using (var svc = new VmEnabledService(this)) {
                             Acquisitore acquisitore;

@@ -172,8 +172,8 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                         if (DichiarazioniBL.ICLAVInsert(Item))
                         {
                             // The success message, the print dialog and the close happen only when
-                            // the insert returns true. Otherwise the dialog stays open without a
-                            // message.
+                            // the insert returns true. Otherwise the dialog stays open with an
+                            // error message.
                             DialogService.ShowMessageBox("Salvataggio dichiarazione eseguito correttamente.", "SALVA DICHIARAZIONE", MessageBoxButton.OK,
                                 MessageBoxImage.Asterisk);
 
@@ -185,6 +185,8 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                             IsEditComplete = true;
                             OnCloseDialogCommand(null);
                         }
+                        else
+                            DialogService.ShowMessageBox("Non è stato possibile salvare la dichiarazione.", "SALVA DICHIARAZIONE", MessageBoxButton.OK, MessageBoxImage.Error);
                     }
                 }
             }
@@ -374,7 +376,11 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                                 if (DialogService.ShowMessageBox("Confermi la cancellazione della dichiarazione?", "CANCELLA DICHIARAZIONE", MessageBoxButton.YesNo, MessageBoxImage.Question) ==
                                     MessageBoxResult.Yes)
                                 {
-                                    DichiarazioneDelete();
+                                    if (!DichiarazioneDelete())
+                                    {
+                                        DialogService.ShowMessageBox("Non è stato possibile cancellare la dichiarazione.", "CANCELLA DICHIARAZIONE", MessageBoxButton.OK, MessageBoxImage.Error);
+                                        break;
+                                    }
                                     DialogService.ShowMessageBox("Cancellazione dichiarazione eseguita.", "CANCELLA DICHIARAZIONE", MessageBoxButton.OK,
                                         MessageBoxImage.Asterisk);
 

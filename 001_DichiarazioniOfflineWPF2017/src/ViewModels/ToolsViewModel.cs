@@ -167,6 +167,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
               }
               catch (Exception)
               {
+                DialogService.ShowMessageBox("Impossibile pulire il file di log.", "PULISCI LOG", MessageBoxButton.OK, MessageBoxImage.Error);
               }
             }
           }

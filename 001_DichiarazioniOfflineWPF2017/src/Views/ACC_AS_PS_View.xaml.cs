@@ -168,11 +168,11 @@ namespace DichiarazioniOfflineWPF2017.Views
         {
             using (new TraceMonitor(System.Reflection.MethodBase.GetCurrentMethod()))
             {
-                // The scroll viewers get a fixed height taken from the primary screen height minus
-                // the fixed chrome heights above. For example, on a 1080-unit-high screen it is
-                // 1080 - 60 - 30 - 44 - 60 = 886. All three tabs get the same value, so changing
-                // any chrome height changes every tab.
-                double availableHeight = _ScreenHeight - _HeaderHeight - _FooterHeight - _TitleHeight - _ToolbarFooterHeight;
+                // The scroll viewers get a fixed height taken from the work area height (the primary
+                // screen less the taskbar) minus the fixed chrome heights above. For example, on a
+                // 1040-unit-high work area it is 1040 - 60 - 30 - 44 - 60 = 846. All three tabs get
+                // the same value, so changing any chrome height changes every tab.
+                double availableHeight = _WorkareaHeight - _HeaderHeight - _FooterHeight - _TitleHeight - _ToolbarFooterHeight;
                 this.svAnagrafica.Height = availableHeight;
                 this.svRicoveri.Height = availableHeight;
                 this.svSoggiorni.Height = availableHeight;
@@ -183,9 +183,8 @@ namespace DichiarazioniOfflineWPF2017.Views
         {
             using (new TraceMonitor(System.Reflection.MethodBase.GetCurrentMethod()))
             {
-                // A message with a null Sender throws here, because ToString is called on it
-                // directly.
-                switch (msg.Sender.ToString().ToUpper())
+                // A message with a null Sender matches no case and is ignored.
+                switch (msg.Sender?.ToString().ToUpper())
                 {
                     case "REFRESHSOGGIORNOESTEROAP":
                         // The same flags as in SetupControls are applied again after the item is
@@ -240,8 +239,9 @@ namespace DichiarazioniOfflineWPF2017.Views
 
         void IDisposable.Dispose()
         {
-            // This disposes the mediator and drops the reference. Any later use of _mediator finds
-            // null.
+            // This unregisters from the messenger, so no handler runs afterwards, then disposes the
+            // mediator and drops the reference.
+            Messenger.Default.Unregister(this);
             _mediator.Dispose();
             _mediator = null;
         }

@@ -17,7 +17,7 @@ namespace DichiarazioniOfflineWPF2017.Views {
         private Accompagnamento_DialogDirector _mediator;
 
         /// <summary>
-        /// Fixed heights in WPF device-independent units, subtracted from the screen height when
+        /// Fixed heights in WPF device-independent units, subtracted from the work area height when
         /// sizing the scroll areas.
         /// </summary>
         private Double _FooterHeight = 30;
@@ -112,10 +112,10 @@ namespace DichiarazioniOfflineWPF2017.Views {
 
         private void SizeAndPosizionWindow() {
             using (new TraceMonitor(System.Reflection.MethodBase.GetCurrentMethod())) {
-                // Both scroll areas get the same height: the primary screen height minus the fixed
-                // header, footer, title and toolbar-footer sizes. For example, 1080 - 60 - 30 - 44
-                // - 60 = 886. A taller screen gives taller panels.
-                Double dummyHeightRicoveri = _ScreenHeight - _HeaderHeight - _FooterHeight - _TitleHeight - _ToolbarFooterHeight;
+                // Both scroll areas get the same height: the work area height (the primary screen
+                // less the taskbar) minus the fixed header, footer, title and toolbar-footer sizes.
+                // For example, 1040 - 60 - 30 - 44 - 60 = 846. A taller work area gives taller panels.
+                Double dummyHeightRicoveri = _WorkareaHeight - _HeaderHeight - _FooterHeight - _TitleHeight - _ToolbarFooterHeight;
                 this.svAnagrafica.Height = dummyHeightRicoveri;
                 this.svRicoveri.Height = dummyHeightRicoveri;
             }
@@ -130,7 +130,7 @@ namespace DichiarazioniOfflineWPF2017.Views {
         }
 
         private void NotificationMessageReceived(NotificationMessage msg) {
-            var s = msg.Sender.ToString().ToUpper();
+            var s = msg.Sender?.ToString().ToUpper();
         }
 
         #endregion Private methods
@@ -143,6 +143,7 @@ namespace DichiarazioniOfflineWPF2017.Views {
         /// </summary>
         private void Window_Loaded(object sender, RoutedEventArgs e) {
             using (new TraceMonitor(System.Reflection.MethodBase.GetCurrentMethod())) {
+                Messenger.Default.Unregister<NotificationMessage>(this);
                 Messenger.Default.Register<NotificationMessage>(this, NotificationMessageReceived);
 
                 this.SetupControls();
@@ -155,10 +156,11 @@ namespace DichiarazioniOfflineWPF2017.Views {
         #region IDisposable Members
 
         /// <summary>
-        /// After Dispose the mediator is null, so any later handler that reads _mediator throws
-        /// NullReferenceException.
+        /// Unregisters from the messenger before the mediator is disposed and set to null, so no
+        /// later handler reads _mediator.
         /// </summary>
         void IDisposable.Dispose() {
+            Messenger.Default.Unregister(this);
             _mediator.Dispose();
             _mediator = null;
         }

@@ -40,7 +40,7 @@ namespace DichiarazioniOfflineWPF2017.Views
         #region Private Methods
         private void NotificationMessageReceived(NotificationMessage msg)
         {
-            string senderName = msg.Sender.ToString().ToUpper();
+            string senderName = msg.Sender?.ToString().ToUpper();
         }
         #endregion
 
@@ -55,6 +55,7 @@ namespace DichiarazioniOfflineWPF2017.Views
             using (new TraceMonitor(MethodBase.GetCurrentMethod()))
             {
                 // Registrazione al MessengerService per i messaggi veso la View
+                GalaSoft.MvvmLight.Messaging.Messenger.Default.Unregister<NotificationMessage>(this);
                 GalaSoft.MvvmLight.Messaging.Messenger.Default.Register<NotificationMessage>
                     (this, NotificationMessageReceived);
 
@@ -68,6 +69,7 @@ namespace DichiarazioniOfflineWPF2017.Views
                 #region IDisposable members
         void IDisposable.Dispose()
         {
+            Messenger.Default.Unregister(this);
             _mediator.Dispose();
             // The reference is dropped after disposal. A later Dispose finds _mediator null.
             _mediator = null;

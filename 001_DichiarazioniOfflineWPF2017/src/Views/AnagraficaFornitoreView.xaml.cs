@@ -42,7 +42,7 @@ namespace DichiarazioniOfflineWPF2017.Views
 		{
 			using (new TraceMonitor(MethodBase.GetCurrentMethod()))
 			{
-				msg.Sender.ToString().ToUpper();
+				msg.Sender?.ToString().ToUpper();
 			}
 		}
 
@@ -84,6 +84,7 @@ namespace DichiarazioniOfflineWPF2017.Views
 		/// </summary>
 		void IDisposable.Dispose()
 		{
+			Messenger.Default.Unregister(this);
 			_mediator.Dispose();
 			_mediator = null;
 		}

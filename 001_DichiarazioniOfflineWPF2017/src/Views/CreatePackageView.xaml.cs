@@ -26,9 +26,9 @@ namespace DichiarazioniOfflineWPF2017.Views
         {
             using (new TraceMonitor(MethodInfo.GetCurrentMethod()))
             {
-                // Case-insensitive match on the sender's text, e.g. "RefreshResult"; other senders
-                // are ignored. Sender must be non-null.
-                switch (msg.Sender.ToString().ToUpper())
+                // Case-insensitive match on the sender's text, e.g. "RefreshResult"; other senders,
+                // or no sender, are ignored.
+                switch (msg.Sender?.ToString().ToUpper())
                 {
                     case "REFRESHRESULT":
                         // ItemsSource is assigned, not bound, so a replaced result collection
@@ -58,6 +58,7 @@ namespace DichiarazioniOfflineWPF2017.Views
 
         void System.IDisposable.Dispose()
         {
+            Messenger.Default.Unregister(this);
             _mediator.Dispose();
             _mediator = null;
         }

@@ -24,7 +24,7 @@ namespace DichiarazioniOfflineWPF2017.Views
 
         private void NotificationMessageReceived(NotificationMessage msg)
         {
-            string action = msg.Sender.ToString().ToUpper();
+            string action = msg.Sender?.ToString().ToUpper();
 
         }
         
@@ -42,6 +42,7 @@ namespace DichiarazioniOfflineWPF2017.Views
 
         void IDisposable.Dispose()
         {
+            Messenger.Default.Unregister(this);
             _mediator.Dispose();
             _mediator = null;
         }

@@ -257,9 +257,10 @@ namespace DichiarazioniOfflineWPF2017.Views
         {
             using (new TraceMonitor(MethodBase.GetCurrentMethod()))
             {
-                // The scroll areas share whatever height remains of the primary screen after the
-                // fixed bars. For example, 1080 - 60 - 30 - 44 - 60 = 886.
-                double dbl = _ScreenHeight - _HeaderHeight - _FooterHeight - _TitleHeight - _ToolbarFooterHeight;
+                // The scroll areas share whatever height remains of the work area (the primary
+                // screen less the taskbar) after the fixed bars. For example,
+                // 1040 - 60 - 30 - 44 - 60 = 846.
+                double dbl = _WorkareaHeight - _HeaderHeight - _FooterHeight - _TitleHeight - _ToolbarFooterHeight;
 
                 this.svAnagrafica.Height = dbl;
                 this.svAltroGenitore.Height = dbl;
@@ -297,8 +298,8 @@ namespace DichiarazioniOfflineWPF2017.Views
             using (new TraceMonitor(MethodBase.GetCurrentMethod()))
             {
                 // The key is taken from the message Sender upper-cased, so the match ignores case.
-                // Senders with other keys are ignored.
-                switch (msg.Sender.ToString().ToUpper())
+                // Senders with other keys, or no sender, are ignored.
+                switch (msg.Sender?.ToString().ToUpper())
                 {
                     case "REFRESHTITOLIRL":
                         SetTitoli();
@@ -325,11 +326,12 @@ namespace DichiarazioniOfflineWPF2017.Views
         }
 
         /// <summary>
-        /// Disposes the mediator and drops the reference. Any handler that runs afterwards and
-        /// reads _mediator will fail.
+        /// Unregisters from the messenger, so no handler runs afterwards, then disposes the
+        /// mediator and drops the reference.
         /// </summary>
         void IDisposable.Dispose()
         {
+            Messenger.Default.Unregister(this);
             this._mediator.Dispose();
 
             this._mediator = null;

@@ -50,8 +50,8 @@ namespace DichiarazioniOfflineWPF2017.Views
             using (var tm = new TraceMonitor(MethodBase.GetCurrentMethod()))
             {
                 // The command is read from the message sender, upper-cased so case is ignored; a
-                // null sender throws, unknown ones are ignored.
-                string action = msg.Sender.ToString().ToUpper();
+                // null sender and unknown ones are ignored.
+                string action = msg.Sender?.ToString().ToUpper();
                 switch (action)
                 {
                     case "SHOWTOOLS":
@@ -89,6 +89,7 @@ namespace DichiarazioniOfflineWPF2017.Views
         void IDisposable.Dispose()
         {
             // After this _mediator is null, so no handler that uses it may run again.
+            Messenger.Default.Unregister(this);
             _mediator.Dispose();
             _mediator = null;
         }

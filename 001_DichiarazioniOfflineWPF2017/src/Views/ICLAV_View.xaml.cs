@@ -169,9 +169,9 @@ namespace DichiarazioniOfflineWPF2017.Views
       {
         double svHeight = 0.0d;
 
-        // Both scroll areas get the primary screen height minus the fixed chrome of 60 + 30 + 44 +
-        // 60 = 194. Example: a 1080 screen gives 886.
-        svHeight = _ScreenHeight - _HeaderHeight
+        // Both scroll areas get the work area height (the primary screen less the taskbar) minus
+        // the fixed chrome of 60 + 30 + 44 + 60 = 194. Example: a 1040 work area gives 846.
+        svHeight = _WorkareaHeight - _HeaderHeight
                                  - _FooterHeight
                                  - _TitleHeight
                                  - _ToolbarFooterHeight;
@@ -265,6 +265,7 @@ namespace DichiarazioniOfflineWPF2017.Views
     /// </summary>
     void IDisposable.Dispose()
     {
+      Messenger.Default.Unregister(this);
       _mediator.Dispose();
       _mediator = null;
     }

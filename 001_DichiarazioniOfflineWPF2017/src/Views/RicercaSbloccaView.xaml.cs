@@ -26,7 +26,7 @@ namespace DichiarazioniOfflineWPF2017.Views
         {
             using (new TraceMonitor(MethodInfo.GetCurrentMethod()))
             {
-                switch (msg.Sender.ToString().ToUpper())
+                switch (msg.Sender?.ToString().ToUpper())
                 {
                     case "REFRESHRESULT":
                         dataPagerDetail.ItemsSource = _mediator.ViewModel.DichiarazioniResult;
@@ -53,6 +53,7 @@ namespace DichiarazioniOfflineWPF2017.Views
 
         void System.IDisposable.Dispose()
         {
+            Messenger.Default.Unregister(this);
             _mediator.Dispose();
             _mediator = null;
         }

@@ -77,6 +77,7 @@ namespace DichiarazioniOfflineWPF2017.Views
         /// </summary>
         void IDisposable.Dispose()
         {
+            Messenger.Default.Unregister(this);
             _mediator.Dispose();
 
             // Cleared after disposal so the window no longer holds the mediator.

@@ -74,7 +74,7 @@ namespace DichiarazioniOfflineWPF2017.Views
     {
       // The key travels in Sender, not in the notification text, which the view model sends empty.
       // ToUpper makes the match case-insensitive.
-      switch (msg.Sender.ToString().ToUpper())
+      switch (msg.Sender?.ToString().ToUpper())
       {
         case "LOAD_RELEASE_NOTE":
           LoadReleaseNoteFile();
@@ -109,6 +109,7 @@ namespace DichiarazioniOfflineWPF2017.Views
     void IDisposable.Dispose()
     {
       // The director is released together with the window.
+      Messenger.Default.Unregister(this);
       _mediator.Dispose();
       _mediator = null;
     }

@@ -86,6 +86,7 @@ namespace DichiarazioniOfflineWPF2017.Views
         /// </summary>
         void IDisposable.Dispose()
         {
+            Messenger.Default.Unregister(this);
             _mediator.Dispose();
             _mediator = null;
         }
