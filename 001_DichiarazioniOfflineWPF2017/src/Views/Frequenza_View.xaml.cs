@@ -41,18 +41,16 @@ namespace DichiarazioniOfflineWPF2017.Views
             {
                 // If the holder is missing, has no birth date, or the declaration is a reminder
                 // (sollecito), the expander's enabled state is left as it was, not reset.
-                if ((((BaseDichiarazione) _mediator.ViewModel.Item).Anagrafica.Titolare != null)
-                    && ((Persona) ((BaseDichiarazione) _mediator.ViewModel.Item).Anagrafica.Titolare).DataNascita
-                        .HasValue
-                    && !((BaseDichiarazione) _mediator.ViewModel.Item).Stringa.IsSollecito)
+                if (_mediator.ViewModel.Item.Anagrafica.Titolare != null
+                    && _mediator.ViewModel.Item.Anagrafica.Titolare.DataNascita.HasValue
+                    && !_mediator.ViewModel.Item.Stringa.IsSollecito)
                 {
-                    int annoNascita = ((Persona) ((BaseDichiarazione) _mediator.ViewModel.Item).Anagrafica.Titolare)
-                        .DataNascita.Value.Year;
+                    int annoNascita = _mediator.ViewModel.Item.Anagrafica.Titolare.DataNascita.Value.Year;
 
                     // The current-year expander is disabled only when AP minus the holder's birth
                     // year is exactly 18. For example, AP 2017 and born 1999 gives 18, so it is
                     // disabled, while born 2000 gives 17 and leaves it enabled.
-                    expRicAC.IsEnabled = !((_mediator.ViewModel.AP - annoNascita) == 18);
+                    expRicAC.IsEnabled = _mediator.ViewModel.AP - annoNascita != 18;
                 }
             }
         }
@@ -65,7 +63,7 @@ namespace DichiarazioniOfflineWPF2017.Views
                 // null. A role not listed here leaves the current titles unchanged.
                 switch (
                     (ModelEnum.TIPOLOGIA_INQUALITADI)
-                        ((BaseDichiarazione) _mediator.ViewModel.Item).Anagrafica.RappresentanteLegale.IdInQualitaDi)
+                        _mediator.ViewModel.Item.Anagrafica.RappresentanteLegale.IdInQualitaDi)
                 {
                     case ModelEnum.TIPOLOGIA_INQUALITADI.GenitoreEsercitanteUnicamente:
                     case ModelEnum.TIPOLOGIA_INQUALITADI.GenitoreTutoreMinore:
@@ -147,16 +145,16 @@ namespace DichiarazioniOfflineWPF2017.Views
 
                 // Sezione 1
                 this.ctlEstremiPensione.Sedi = _mediator.ViewModel.LookupBaseGet(MANAGED_LOOKUPS.TipoSedi.ToString());
-                this.ctlEstremiPensione.Item = ((BaseDichiarazione) _mediator.ViewModel.Item).EstremiPensione;
+                this.ctlEstremiPensione.Item = _mediator.ViewModel.Item.EstremiPensione;
 
                 this.ctlPresentatore.BaseDichiarazione = _mediator.ViewModel.Item;
-                this.ctlPresentatore.Item = ((BaseDichiarazione) _mediator.ViewModel.Item).Presentatore;
+                this.ctlPresentatore.Item = _mediator.ViewModel.Item.Presentatore;
                 this.ctlPresentatore.TipiPresentatore =
                     _mediator.ViewModel.LookupBaseGet(MANAGED_LOOKUPS.TipoPresentatore.ToString());
 
                 // Sezione 2
                 this.ctlTitolare.BaseDichiarazione = _mediator.ViewModel.Item;
-                this.ctlTitolare.Item = ((BaseDichiarazione) _mediator.ViewModel.Item).Anagrafica.Titolare;
+                this.ctlTitolare.Item = _mediator.ViewModel.Item.Anagrafica.Titolare;
                 this.ctlTitolare.TipoStatoCivile =
                     _mediator.ViewModel.LookupBaseGet(MANAGED_LOOKUPS.TipoStatoCivile.ToString());
 
@@ -164,12 +162,12 @@ namespace DichiarazioniOfflineWPF2017.Views
                 this.ctlRappresentanteLegale.TipoCfPIva =
                     _mediator.ViewModel.LookupBaseGet(MANAGED_LOOKUPS.TipoCfPIva.ToString());
                 this.ctlRappresentanteLegale.IsSelCfPIvaVisible = true;
-                this.ctlRappresentanteLegale.Item = ((BaseDichiarazione) _mediator.ViewModel.Item).Anagrafica.RappresentanteLegale;
+                this.ctlRappresentanteLegale.Item = _mediator.ViewModel.Item.Anagrafica.RappresentanteLegale;
                 this.ctlRappresentanteLegale.FlagForceResidenza = true;
                 this.ctlRappresentanteLegale.StatoPVComuneNascVisibile = true;
                 this.ctlRappresentanteLegale.FlagStatoVisibile = true;
 
-                this.ctlContattiRL.Item = ((BaseDichiarazione) _mediator.ViewModel.Item).Contatto;
+                this.ctlContattiRL.Item = _mediator.ViewModel.Item.Contatto;
                 this.ctlContattiRL.FaxVisibile = false;
 
                 // The other-parent controls read AltroGenitoreRL and its address directly, so
@@ -188,7 +186,7 @@ namespace DichiarazioniOfflineWPF2017.Views
                     _mediator.ViewModel.LookupBaseGet(MANAGED_LOOKUPS.TipoDocumento.ToString());
                 // The main identity document section belongs to the legal representative, not to
                 // the holder.
-                this.ctlDocRicGenRapp.Item = ((BaseDichiarazione) _mediator.ViewModel.Item).Anagrafica.RappresentanteLegale.DocumentoRiconoscimento;
+                this.ctlDocRicGenRapp.Item = _mediator.ViewModel.Item.Anagrafica.RappresentanteLegale.DocumentoRiconoscimento;
 
                 this.ctlDocRicAltroGen.TipiDocumento =
                     _mediator.ViewModel.LookupBaseGet(MANAGED_LOOKUPS.TipoDocumento.ToString());
@@ -206,10 +204,10 @@ namespace DichiarazioniOfflineWPF2017.Views
                 // The previous-year control refers to the year before issue. For example,
                 // AnnoEmissione 2017 gives 2016, while the current-year control gets 2017.
                 this.ctlRicoveroAnnoPrecedente.AnnoRiferimento =
-                    ((BaseDichiarazione) _mediator.ViewModel.Item).Stringa.AnnoEmissione - 1;
-                this.ctlRicoveroAnnoPrecedente.Item = ((BaseDichiarazione) _mediator.ViewModel.Item).RicoveroAnnoPrecedente;
+                    _mediator.ViewModel.Item.Stringa.AnnoEmissione - 1;
+                this.ctlRicoveroAnnoPrecedente.Item = _mediator.ViewModel.Item.RicoveroAnnoPrecedente;
                 this.ctlRicoveroAnnoPrecedente.IsSollecito =
-                    ((BaseDichiarazione)_mediator.ViewModel.Item).Stringa.IsSollecito;
+                    _mediator.ViewModel.Item.Stringa.IsSollecito;
                 this.ctlRicoveroAnnoPrecedente.IsAnnoCorrente = false;
                 // Only the current-year control compares the current year with the campaign year,
                 // and its value comes from the view model.
@@ -220,11 +218,11 @@ namespace DichiarazioniOfflineWPF2017.Views
                 this.ctlRicoveroAnnoCorrente.AfterShowError += new RoutedEventHandler(this.ctlRicovero_AfterShowError);
                 this.ctlRicoveroAnnoCorrente.BaseDichiarazione = _mediator.ViewModel.Item;
                 this.ctlRicoveroAnnoCorrente.AnnoRiferimento =
-                    ((BaseDichiarazione)_mediator.ViewModel.Item).Stringa.AnnoEmissione;
-                this.ctlRicoveroAnnoCorrente.Item = ((BaseDichiarazione) _mediator.ViewModel.Item).RicoveroAnnoCorrente;
+                    _mediator.ViewModel.Item.Stringa.AnnoEmissione;
+                this.ctlRicoveroAnnoCorrente.Item = _mediator.ViewModel.Item.RicoveroAnnoCorrente;
                 this.ctlRicoveroAnnoCorrente.NoRicoveroText = "Non è ricoverato";
                 this.ctlRicoveroAnnoCorrente.IsSollecito =
-                    ((BaseDichiarazione) _mediator.ViewModel.Item).Stringa.IsSollecito;
+                    _mediator.ViewModel.Item.Stringa.IsSollecito;
                 this.ctlRicoveroAnnoCorrente.IsAnnoCorrente = true;
                 this.ctlRicoveroAnnoCorrente.IsCurrentYearEqualAnnoCampagna = _mediator.ViewModel.IsCurrentYearEqualAnnoCampagna;
                 // Applies the age rule once at load. TITOLARE_DATANASCITA_CHANGE reapplies it when
@@ -234,7 +232,7 @@ namespace DichiarazioniOfflineWPF2017.Views
                 // Reminders start with the current-year hospital section collapsed, and all other
                 // declarations start with it open.
                 this.expRicAC.IsExpanded =
-                    !((BaseDichiarazione)_mediator.ViewModel.Item).Stringa.IsSollecito;
+                    !_mediator.ViewModel.Item.Stringa.IsSollecito;
 
                 // Buttons
                 switch (_mediator.ViewModel.DataScreenState)
@@ -260,12 +258,12 @@ namespace DichiarazioniOfflineWPF2017.Views
                 // The scroll areas share whatever height remains of the work area (the primary
                 // screen less the taskbar) after the fixed bars. For example,
                 // 1040 - 60 - 30 - 44 - 60 = 846.
-                double dbl = _WorkareaHeight - _HeaderHeight - _FooterHeight - _TitleHeight - _ToolbarFooterHeight;
+                double availableHeight = _WorkareaHeight - _HeaderHeight - _FooterHeight - _TitleHeight - _ToolbarFooterHeight;
 
-                this.svAnagrafica.Height = dbl;
-                this.svAltroGenitore.Height = dbl;
-                this.svFrequenza.Height = dbl;
-                this.svRicovero.Height = dbl;
+                this.svAnagrafica.Height = availableHeight;
+                this.svAltroGenitore.Height = availableHeight;
+                this.svFrequenza.Height = availableHeight;
+                this.svRicovero.Height = availableHeight;
             }
         }
 
@@ -304,7 +302,7 @@ namespace DichiarazioniOfflineWPF2017.Views
                     case "REFRESHTITOLIRL":
                         SetTitoli();
                         break;
-                    case "TITOLARE_DATANASCITA_CHANGE":
+                    case TitolareCtl.TITOLARE_DATANASCITA_CHANGE:
                         this.SetRicoveriACEnabled();
                         break;
                 }

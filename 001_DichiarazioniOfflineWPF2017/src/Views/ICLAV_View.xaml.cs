@@ -40,8 +40,8 @@ namespace DichiarazioniOfflineWPF2017.Views
     {
       using (TraceMonitor trace = new TraceMonitor(MethodInfo.GetCurrentMethod()))
       {
-        int annoInizio = 0;
-        int annoFine = 0;
+        int annoCorrente = 0;
+        int annoPrecedente = 0;
 
         ctlTitleBar.ViewModel = _mediator.ViewModel;
         // Lookups are fetched by the enum member's name.
@@ -74,12 +74,12 @@ namespace DichiarazioniOfflineWPF2017.Views
 
         #region set controls for Attività Lavorativa Precedente
         //La dichiarazione è relativa all'anno di emissione-1
-        annoFine = _mediator.ViewModel.Item.Stringa.AnnoEmissione - 1;
+        annoPrecedente = _mediator.ViewModel.Item.Stringa.AnnoEmissione - 1;
 
         //Ha svolto attività autonoma ecc.
         ucAttLavPrecHaPrestatoAutonoma.AttLavPrecProvider = _mediator.ViewModel;
         ucAttLavPrecHaPrestatoAutonoma.TipoAttivita = ModelEnum.TIPOLOGIA_ATTIVITALAVORATIVA_PREC.HA_SVOLTO_ATTIVITA_AUTONOMA;
-        ucAttLavPrecHaPrestatoAutonoma.AnnoRiferimento = annoFine;
+        ucAttLavPrecHaPrestatoAutonoma.AnnoRiferimento = annoPrecedente;
         // This is a new collection holding the filtered periods, separate from the model list
         // PeriodiAttivitaLavorativa.
         ucAttLavPrecHaPrestatoAutonoma.PeriodiAttLav = new System.Collections.ObjectModel.ObservableCollection<PeriodoAttivitaLavorativaPrecedente>(_mediator.ViewModel.Item.AttivitaLavPrecedente.PeriodiAttivitaLavorativa.Where(x => x.TipoAttivita == ModelEnum.TIPOLOGIA_ATTIVITALAVORATIVA_PREC.HA_SVOLTO_ATTIVITA_AUTONOMA).ToList());
@@ -87,13 +87,13 @@ namespace DichiarazioniOfflineWPF2017.Views
         ucAttLavPrecHaPrestatoDipendente.AttLavPrecProvider = _mediator.ViewModel;
         ucAttLavPrecHaPrestatoDipendente.TipoAttivita = ModelEnum.TIPOLOGIA_ATTIVITALAVORATIVA_PREC.HA_SVOLTO_ATTIVITA_DIPENDENTE;
         ucAttLavPrecHaPrestatoDipendente.PeriodiAttLav = new System.Collections.ObjectModel.ObservableCollection<PeriodoAttivitaLavorativaPrecedente>(_mediator.ViewModel.Item.AttivitaLavPrecedente.PeriodiAttivitaLavorativa.Where(x => x.TipoAttivita == ModelEnum.TIPOLOGIA_ATTIVITALAVORATIVA_PREC.HA_SVOLTO_ATTIVITA_DIPENDENTE).ToList());
-        ucAttLavPrecHaPrestatoDipendente.AnnoRiferimento = annoFine;
+        ucAttLavPrecHaPrestatoDipendente.AnnoRiferimento = annoPrecedente;
 
         //Legge 68
         ucAttLavPrecLegge68.AttLavPrecProvider = _mediator.ViewModel;
         ucAttLavPrecLegge68.TipoAttivita = ModelEnum.TIPOLOGIA_ATTIVITALAVORATIVA_PREC.LEGGE68;
         ucAttLavPrecLegge68.PeriodiAttLav = new System.Collections.ObjectModel.ObservableCollection<PeriodoAttivitaLavorativaPrecedente>(_mediator.ViewModel.Item.AttivitaLavPrecedente.PeriodiAttivitaLavorativa.Where(x => x.TipoAttivita == ModelEnum.TIPOLOGIA_ATTIVITALAVORATIVA_PREC.LEGGE68).ToList());
-        ucAttLavPrecLegge68.AnnoRiferimento = annoFine;
+        ucAttLavPrecLegge68.AnnoRiferimento = annoPrecedente;
 
         #endregion
     
@@ -101,33 +101,33 @@ namespace DichiarazioniOfflineWPF2017.Views
     
         // Current activities refer to the emission year itself. Example: emission 2017 gives 2017
         // here and 2016 for previous activities.
-        annoInizio = _mediator.ViewModel.Item.Stringa.AnnoEmissione;
+        annoCorrente = _mediator.ViewModel.Item.Stringa.AnnoEmissione;
 
         //HA PRESTATO ATTIVITA' AUTONOMA
         ucAttLavCorrHaPrestatoAutonoma.AttLavCorrProvider = _mediator.ViewModel;
         ucAttLavCorrHaPrestatoAutonoma.TipoAttivita = ModelEnum.TIPOLOGIA_ATTIVITALAVORATIVA_CORRENTE.HA_SVOLTO_ATTIVITA_AUTONOMA;
         ucAttLavCorrHaPrestatoAutonoma.Item = _mediator.ViewModel.Item.AttivitaLavCorrente;
-        ucAttLavCorrHaPrestatoAutonoma.AnnoRiferimento = annoInizio;
+        ucAttLavCorrHaPrestatoAutonoma.AnnoRiferimento = annoCorrente;
         ucAttLavCorrHaPrestatoAutonoma.DataPresentazioneDich = _mediator.ViewModel.Item.DataPresentazione;
 
         //HA PRESTATO ATTIVITA' DIPENDENTE
         ucAttLavCorrHaPrestatoDipendente.AttLavCorrProvider = _mediator.ViewModel;
         ucAttLavCorrHaPrestatoDipendente.TipoAttivita = ModelEnum.TIPOLOGIA_ATTIVITALAVORATIVA_CORRENTE.HA_SVOLTO_ATTIVITA_DIPENDENTE;
         ucAttLavCorrHaPrestatoDipendente.Item = _mediator.ViewModel.Item.AttivitaLavCorrente;
-        ucAttLavCorrHaPrestatoDipendente.AnnoRiferimento = annoInizio;
+        ucAttLavCorrHaPrestatoDipendente.AnnoRiferimento = annoCorrente;
         ucAttLavCorrHaPrestatoDipendente.DataPresentazioneDich = _mediator.ViewModel.Item.DataPresentazione;
 
         //LAVORATORI AI SENSI 68/99
         ucAttLavCorrLegge68.AttLavCorrProvider = _mediator.ViewModel;
         ucAttLavCorrLegge68.TipoAttivita = ModelEnum.TIPOLOGIA_ATTIVITALAVORATIVA_CORRENTE.LEGGE68;
         ucAttLavCorrLegge68.Item = _mediator.ViewModel.Item.AttivitaLavCorrente;
-        ucAttLavCorrLegge68.AnnoRiferimento = annoInizio;
+        ucAttLavCorrLegge68.AnnoRiferimento = annoCorrente;
         ucAttLavCorrLegge68.DataPresentazioneDich = _mediator.ViewModel.Item.DataPresentazione;
 
         //PRESTATORE DI ATTIVITA' AUTONOMA
         ucAttLavCorrPrestaAutonoma.AttLavCorrProvider = _mediator.ViewModel;
         ucAttLavCorrPrestaAutonoma.TipoAttivita = ModelEnum.TIPOLOGIA_ATTIVITALAVORATIVA_CORRENTE.PRESTAZIONE_OCCASIONALE_AUTONOMA;
-        ucAttLavCorrPrestaAutonoma.AnnoRiferimento = annoInizio;
+        ucAttLavCorrPrestaAutonoma.AnnoRiferimento = annoCorrente;
         ucAttLavCorrPrestaAutonoma.DataPresentazioneDich = _mediator.ViewModel.Item.DataPresentazione;
         // Occasional-work and unemployed entries are recorded without an end date.
         ucAttLavCorrPrestaAutonoma.IsDataFineVisible = false;
@@ -136,7 +136,7 @@ namespace DichiarazioniOfflineWPF2017.Views
         //PRESTATORE DI ATTIVITA' ACCCESSORIA VOUCHER
         ucAttLavCorrPrestaDipendente.AttLavCorrProvider = _mediator.ViewModel;
         ucAttLavCorrPrestaDipendente.TipoAttivita = ModelEnum.TIPOLOGIA_ATTIVITALAVORATIVA_CORRENTE.PRESTAZIONE_OCCASIONALE_VOUCHER;
-        ucAttLavCorrPrestaDipendente.AnnoRiferimento = annoInizio;
+        ucAttLavCorrPrestaDipendente.AnnoRiferimento = annoCorrente;
         ucAttLavCorrPrestaDipendente.DataPresentazioneDich = _mediator.ViewModel.Item.DataPresentazione;
         ucAttLavCorrPrestaDipendente.IsDataFineVisible = false;
         ucAttLavCorrPrestaDipendente.Item = _mediator.ViewModel.Item.AttivitaLavCorrente;
@@ -144,7 +144,7 @@ namespace DichiarazioniOfflineWPF2017.Views
         //DISOCCUPATO ISCRITTO
         ucAttLavCorrOccupato.AttLavCorrProvider = _mediator.ViewModel;
         ucAttLavCorrOccupato.TipoAttivita = ModelEnum.TIPOLOGIA_ATTIVITALAVORATIVA_CORRENTE.DISOCCUPATO_ISCRITTO;
-        ucAttLavCorrOccupato.AnnoRiferimento = annoInizio;
+        ucAttLavCorrOccupato.AnnoRiferimento = annoCorrente;
         ucAttLavCorrOccupato.DataPresentazioneDich = _mediator.ViewModel.Item.DataPresentazione;
         ucAttLavCorrOccupato.IsDataFineVisible = false;
         ucAttLavCorrOccupato.Item = _mediator.ViewModel.Item.AttivitaLavCorrente;
@@ -221,14 +221,14 @@ namespace DichiarazioniOfflineWPF2017.Views
               ucAttLavCorrOccupato.RefreshList();
               break;
 
-            case "TITOLARE_DATANASCITA_CHANGE":
-              if (_mediator.ViewModel.Item.Anagrafica.Titolare != null && ((Persona)_mediator.ViewModel.Item.Anagrafica.Titolare).DataNascita.HasValue)
+            case TitolareCtl.TITOLARE_DATANASCITA_CHANGE:
+              if (_mediator.ViewModel.Item.Anagrafica.Titolare != null && _mediator.ViewModel.Item.Anagrafica.Titolare.DataNascita.HasValue)
               {
                 // Age in completed years: add the span since birth to 1 Jan of year 1 and subtract
                 // 1 from the resulting year. Example: born 1 Mar 1950, presented 1 Mar 2016, the
                 // date lands in year 67, so anni = 66.
                 DateTime Dt1 = new DateTime(1, 1, 1);
-                TimeSpan diff = _mediator.ViewModel.Item.DataPresentazione - ((Persona)_mediator.ViewModel.Item.Anagrafica.Titolare).DataNascita.Value;
+                TimeSpan diff = _mediator.ViewModel.Item.DataPresentazione - _mediator.ViewModel.Item.Anagrafica.Titolare.DataNascita.Value;
                 int anni = (Dt1 + diff).Year - 1;
 
                 // Current-activity entry stays open only up to age 65 and never for a sollecito.

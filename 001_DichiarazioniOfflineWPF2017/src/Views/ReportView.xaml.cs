@@ -127,9 +127,9 @@ namespace DichiarazioniOfflineWPF2017.Views
                 var tempRicoveroSSNAC = new ObservableCollection<RicoveroACCASPS>();
                 var tempRicoveroPropAC = new ObservableCollection<RicoveroACCASPS>();
                 if (dicProtocollo.DatiRicoveroAnnoInCorso.HasRicoveroCaricoSSN)
-                    tempRicoveroSSNAC = ((RicoveriACCASPS)dicProtocollo.DatiRicoveroAnnoInCorso).DatiRicoveriCaricoSSN;
+                    tempRicoveroSSNAC = dicProtocollo.DatiRicoveroAnnoInCorso.DatiRicoveriCaricoSSN;
                 if (dicProtocollo.DatiRicoveroAnnoInCorso.HasRicoveroCaricoProprio)
-                    tempRicoveroPropAC = ((RicoveriACCASPS)dicProtocollo.DatiRicoveroAnnoInCorso).DatiRicoveriCaricoProprio;
+                    tempRicoveroPropAC = dicProtocollo.DatiRicoveroAnnoInCorso.DatiRicoveriCaricoProprio;
                 ReportViewer.LocalReport.DataSources.Add(new ReportDataSource("dsRicoveroCaricoSSN_AC", tempRicoveroSSNAC));
                 ReportViewer.LocalReport.DataSources.Add(new ReportDataSource("dsRicoveroCaricoProprio_AC", tempRicoveroPropAC));
 
@@ -189,23 +189,23 @@ namespace DichiarazioniOfflineWPF2017.Views
 
                 #endregion Dichiarazione
 
-                #region Ricovero Near To You
+                #region Periodi di Ricovero
 
                 //Datasource Periodi di Ricovero
-                var tempRicoveriNearToYouAP = new ObservableCollection<Periodo>();
-                var tempRicoveriNearToYouAC = new ObservableCollection<Periodo>();
+                var tempPeriodiRicoveroAP = new ObservableCollection<Periodo>();
+                var tempPeriodiRicoveroAC = new ObservableCollection<Periodo>();
 
                 // Periods reach the report only when InPassatoGratuito is true. Otherwise the
                 // dataset stays empty.
                 if (dicAccompagnamento.RicoveroAnnoPrecedente.InPassatoGratuito)
-                    tempRicoveriNearToYouAP = dicAccompagnamento.RicoveroAnnoPrecedente.Periodi;
+                    tempPeriodiRicoveroAP = dicAccompagnamento.RicoveroAnnoPrecedente.Periodi;
                 if (dicAccompagnamento.RicoveroAnnoCorrente.InPassatoGratuito)
-                    tempRicoveriNearToYouAC = dicAccompagnamento.RicoveroAnnoCorrente.Periodi;
+                    tempPeriodiRicoveroAC = dicAccompagnamento.RicoveroAnnoCorrente.Periodi;
 
-                ReportViewer.LocalReport.DataSources.Add(new ReportDataSource("dsPeriodiRicoveroAP", tempRicoveriNearToYouAP));
-                ReportViewer.LocalReport.DataSources.Add(new ReportDataSource("dsPeriodiRicoveroAC", tempRicoveriNearToYouAC));
+                ReportViewer.LocalReport.DataSources.Add(new ReportDataSource("dsPeriodiRicoveroAP", tempPeriodiRicoveroAP));
+                ReportViewer.LocalReport.DataSources.Add(new ReportDataSource("dsPeriodiRicoveroAC", tempPeriodiRicoveroAC));
 
-                #endregion Ricovero Near To You
+                #endregion Periodi di Ricovero
 
                 //Seleziono il report
                 ReportViewer.LocalReport.ReportEmbeddedResource = "DichiarazioniOfflineWPF2017.Report.RDLC.rptICRICAccompagnamento.rdlc";
@@ -259,21 +259,21 @@ namespace DichiarazioniOfflineWPF2017.Views
 
                 #endregion Dichiarazione
 
-                #region Ricovero Near To You
+                #region Periodi di Ricovero
 
                 //Datasource Periodi di Ricovero
-                var tempRicoveriNearToYouAP = new ObservableCollection<Periodo>();
-                var tempRicoveriNearToYouAC = new ObservableCollection<Periodo>();
+                var tempPeriodiRicoveroAP = new ObservableCollection<Periodo>();
+                var tempPeriodiRicoveroAC = new ObservableCollection<Periodo>();
 
                 if (dicFrequenza.RicoveroAnnoPrecedente.InPassatoGratuito)
-                    tempRicoveriNearToYouAP = dicFrequenza.RicoveroAnnoPrecedente.Periodi;
+                    tempPeriodiRicoveroAP = dicFrequenza.RicoveroAnnoPrecedente.Periodi;
                 if (dicFrequenza.RicoveroAnnoCorrente.InPassatoGratuito)
-                    tempRicoveriNearToYouAC = dicFrequenza.RicoveroAnnoCorrente.Periodi;
+                    tempPeriodiRicoveroAC = dicFrequenza.RicoveroAnnoCorrente.Periodi;
 
-                ReportViewer.LocalReport.DataSources.Add(new ReportDataSource("dsPeriodiRicoveroAP", tempRicoveriNearToYouAP));
-                ReportViewer.LocalReport.DataSources.Add(new ReportDataSource("dsPeriodiRicoveroAC", tempRicoveriNearToYouAC));
+                ReportViewer.LocalReport.DataSources.Add(new ReportDataSource("dsPeriodiRicoveroAP", tempPeriodiRicoveroAP));
+                ReportViewer.LocalReport.DataSources.Add(new ReportDataSource("dsPeriodiRicoveroAC", tempPeriodiRicoveroAC));
 
-                #endregion Ricovero Near To You
+                #endregion Periodi di Ricovero
 
                 //Seleziono il report
                 ReportViewer.LocalReport.ReportEmbeddedResource = "DichiarazioniOfflineWPF2017.Report.RDLC.rptICRICFrequenza.rdlc";
