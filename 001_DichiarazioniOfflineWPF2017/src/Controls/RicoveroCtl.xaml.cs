@@ -210,8 +210,8 @@ namespace DichiarazioniOfflineWPF2017.Controls
             try
             {
                 // Validation gets a copy sorted by Dal, not the stored collection.
-                ObservableCollection<Periodo> list = new ObservableCollection<Periodo>(Item.Periodi.OrderBy(x => x.Dal));
-                var validationResults = ValidationUtils.ValidaDatePeriodoRicovero(list, BaseDichiarazione.DataPresentazione, Dal, Al, AnnoRiferimento, IsAnnoCorrente, IsSollecito, BaseDichiarazione.DataDecesso);
+                ObservableCollection<Periodo> periodiPerValidazione = new ObservableCollection<Periodo>(Item.Periodi.OrderBy(x => x.Dal));
+                var validationResults = ValidationUtils.ValidaDatePeriodoRicovero(periodiPerValidazione, BaseDichiarazione.DataPresentazione, Dal, Al, AnnoRiferimento, IsAnnoCorrente, IsSollecito, BaseDichiarazione.DataDecesso);
 
                 // Null or empty results mean the period is accepted.
                 if (validationResults != null && validationResults.Count() > 0)
@@ -219,8 +219,8 @@ namespace DichiarazioniOfflineWPF2017.Controls
                     if (BeforeShowError != null)
                         BeforeShowError(this, new RoutedEventArgs());
 
-                    ValidationErrorsVisualizer tooltip = new ValidationErrorsVisualizer();
-                    tooltip.Show(validationResults);
+                    ValidationErrorsVisualizer errorVisualizer = new ValidationErrorsVisualizer();
+                    errorVisualizer.Show(validationResults);
 
                     if (AfterShowError != null)
                         AfterShowError(this, new RoutedEventArgs());
@@ -238,9 +238,9 @@ namespace DichiarazioniOfflineWPF2017.Controls
                                  );
                     
                     //Order by criterion
-                    var list2 = new ObservableCollection<Periodo>(Item.Periodi.OrderBy(x => x.Dal));
-                    Item.Periodi = list2;
-                    Periodi = list2;
+                    var periodiOrdinati = new ObservableCollection<Periodo>(Item.Periodi.OrderBy(x => x.Dal));
+                    Item.Periodi = periodiOrdinati;
+                    Periodi = periodiOrdinati;
                 }
 
             }

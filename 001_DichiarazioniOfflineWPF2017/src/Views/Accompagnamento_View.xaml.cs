@@ -115,9 +115,9 @@ namespace DichiarazioniOfflineWPF2017.Views {
                 // Both scroll areas get the same height: the work area height (the primary screen
                 // less the taskbar) minus the fixed header, footer, title and toolbar-footer sizes.
                 // For example, 1040 - 60 - 30 - 44 - 60 = 846. A taller work area gives taller panels.
-                Double dummyHeightRicoveri = _WorkareaHeight - _HeaderHeight - _FooterHeight - _TitleHeight - _ToolbarFooterHeight;
-                this.svAnagrafica.Height = dummyHeightRicoveri;
-                this.svRicoveri.Height = dummyHeightRicoveri;
+                Double availableHeight = _WorkareaHeight - _HeaderHeight - _FooterHeight - _TitleHeight - _ToolbarFooterHeight;
+                this.svAnagrafica.Height = availableHeight;
+                this.svRicoveri.Height = availableHeight;
             }
         }
 
@@ -130,7 +130,6 @@ namespace DichiarazioniOfflineWPF2017.Views {
         }
 
         private void NotificationMessageReceived(NotificationMessage msg) {
-            var s = msg.Sender?.ToString().ToUpper();
         }
 
         #endregion Private methods
