@@ -40,7 +40,6 @@ namespace DichiarazioniOfflineWPF2017.Views
         #region Private Methods
         private void NotificationMessageReceived(NotificationMessage msg)
         {
-            string senderName = msg.Sender?.ToString().ToUpper();
         }
         #endregion
 

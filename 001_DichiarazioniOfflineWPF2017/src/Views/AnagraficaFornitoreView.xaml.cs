@@ -42,7 +42,6 @@ namespace DichiarazioniOfflineWPF2017.Views
 		{
 			using (new TraceMonitor(MethodBase.GetCurrentMethod()))
 			{
-				msg.Sender?.ToString().ToUpper();
 			}
 		}
 

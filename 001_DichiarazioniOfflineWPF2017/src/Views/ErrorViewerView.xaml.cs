@@ -24,8 +24,6 @@ namespace DichiarazioniOfflineWPF2017.Views
 
         private void NotificationMessageReceived(NotificationMessage msg)
         {
-            string action = msg.Sender?.ToString().ToUpper();
-
         }
         
         private void Window_Loaded(object sender, RoutedEventArgs e)
@@ -65,7 +63,6 @@ namespace DichiarazioniOfflineWPF2017.Views
                 wError.Width = iWidth;
                 _mediator.ViewModel.IsPinned = false;
             }
-            Point position = wError.PointToScreen(new Point(0, 0));
         }
     }
 }

@@ -51,8 +51,7 @@ namespace DichiarazioniOfflineWPF2017.Views
             {
                 // The command is read from the message sender, upper-cased so case is ignored; a
                 // null sender and unknown ones are ignored.
-                string action = msg.Sender?.ToString().ToUpper();
-                switch (action)
+                switch (msg.Sender?.ToString().ToUpper())
                 {
                     case "SHOWTOOLS":
                          _mediator.ViewModel.ShowTools();
