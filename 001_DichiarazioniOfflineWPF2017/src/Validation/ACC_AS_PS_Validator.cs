@@ -190,7 +190,7 @@ namespace DichiarazioniOfflineWPF2017.Validation
                     // Errors from the shared period check keep only their message and are reported
                     // again under the field "PERIODO". The submission date comes from the model's
                     // declaration, not from a parameter.
-                    foreach (ValidationError err in ValidationUtils.ValidaDatePeriodoGenerico(periodi, ((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).DataPresentazione, periodo.Dal.Value, periodo.Al.Value, annoRiferimento, dataFinePeriodoPrecedente, IsAnnoCorrente, IsSollecito, DataDecesso))
+                    foreach (ValidationError err in ValidationUtils.ValidaDatePeriodoGenerico(periodi, Model.Item.DataPresentazione, periodo.Dal.Value, periodo.Al.Value, annoRiferimento, dataFinePeriodoPrecedente, IsAnnoCorrente, IsSollecito, DataDecesso))
                     {
                         yield return new ValidationError()
                         {
@@ -365,36 +365,36 @@ namespace DichiarazioniOfflineWPF2017.Validation
                     yield return err;
                 }
                 //Validazione anche del legittimatore, se necessario.
-                if (((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).FlagPresRappLeg || ((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).FlagLegittimato)
+                if (Model.Item.FlagPresRappLeg || Model.Item.FlagLegittimato)
                 {
-                    IEnumerable<ValidationResult> errors = ((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale.Validate(null);
+                    IEnumerable<ValidationResult> errors = Model.Item.Anagrafica.RappresentanteLegale.Validate(null);
                     foreach (ValidationResult err in errors)
                     {
                         yield return new ValidationError()
                         {
-                            FieldName = ((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).RL_Legitt_Title,
+                            FieldName = Model.Item.RL_Legitt_Title,
                             ErrorMessage = err.ErrorMessage
                         };
                     }
 
                     //Controllo codici fiscali con dati anagrafici
-                    if (((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale.IdTipoCfPIva == (int)DichiarazioniOfflineWPF2017.Enums.TIPO_CFPIVA.CodFis)
+                    if (Model.Item.Anagrafica.RappresentanteLegale.IdTipoCfPIva == (int)DichiarazioniOfflineWPF2017.Enums.TIPO_CFPIVA.CodFis)
                     {
                         // The tax code is compared with surname, name and birth date only when all
                         // four are filled in. Otherwise a single "incomplete data" error is
                         // reported in place of the comparison.
                         bool erroreDatiAnagrafici = false;
-                        if (((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale.DataNascita != null &&
-                            !string.IsNullOrEmpty(((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale.CodiceFiscale) &&
-                            !string.IsNullOrEmpty(((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale.Cognome) &&
-                            !string.IsNullOrEmpty(((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale.Nome))
+                        if (Model.Item.Anagrafica.RappresentanteLegale.DataNascita != null &&
+                            !string.IsNullOrEmpty(Model.Item.Anagrafica.RappresentanteLegale.CodiceFiscale) &&
+                            !string.IsNullOrEmpty(Model.Item.Anagrafica.RappresentanteLegale.Cognome) &&
+                            !string.IsNullOrEmpty(Model.Item.Anagrafica.RappresentanteLegale.Nome))
                         {
                             try
                             {
-                                if (!Common.Utilities.ValidationUtils.CheckCodiceFiscale(((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale.CodiceFiscale,
-                                                                             ((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale.Cognome,
-                                                                             ((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale.Nome,
-                                                                              ((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale.DataNascita.Value))
+                                if (!Common.Utilities.ValidationUtils.CheckCodiceFiscale(Model.Item.Anagrafica.RappresentanteLegale.CodiceFiscale,
+                                                                             Model.Item.Anagrafica.RappresentanteLegale.Cognome,
+                                                                             Model.Item.Anagrafica.RappresentanteLegale.Nome,
+                                                                              Model.Item.Anagrafica.RappresentanteLegale.DataNascita.Value))
                                 {
                                     erroreDatiAnagrafici = true;
                                 }
@@ -407,7 +407,7 @@ namespace DichiarazioniOfflineWPF2017.Validation
                             {
                                 yield return new ValidationError()
                                 {
-                                    FieldName = ((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).RL_Legitt_Title,
+                                    FieldName = Model.Item.RL_Legitt_Title,
                                     ErrorMessage = @"Incongruenza tra il codice fiscale inserito ed i dati anagrafici (nome - cognome - data di nascita)."
                                 };
                             }
@@ -419,7 +419,7 @@ namespace DichiarazioniOfflineWPF2017.Validation
                                     yield return new ValidationError()
                                     {
                                         FieldName = "PRESENTATORE",
-                                        ErrorMessage = string.Format("Il Presentatore non può coincidere con il soggetto Titolare della dichiarazione.")
+                                        ErrorMessage = "Il Presentatore non può coincidere con il soggetto Titolare della dichiarazione."
                                     };
                                 }
                             if (Model.Item.IsRL_or_Legitt_Selected)
@@ -449,7 +449,7 @@ namespace DichiarazioniOfflineWPF2017.Validation
                         {
                             yield return new ValidationError()
                             {
-                                FieldName = ((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).RL_Legitt_Title,
+                                FieldName = Model.Item.RL_Legitt_Title,
                                 ErrorMessage = "Dati anagrafici incompleti, inserire i campi (codice fiscale - nome - cognome - data di nascita)."
                             };
                         }
@@ -457,13 +457,13 @@ namespace DichiarazioniOfflineWPF2017.Validation
                     else
                     {
                         //Se Persona Giuridica la partita iva deve essere di 11 caratteri
-                        if (((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale.PartitaIva.Length > 0)
+                        if (Model.Item.Anagrafica.RappresentanteLegale.PartitaIva.Length > 0)
                         {
-                            if (((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale.PartitaIva.Length != 11)
+                            if (Model.Item.Anagrafica.RappresentanteLegale.PartitaIva.Length != 11)
                             {
                                 yield return new ValidationError()
                                 {
-                                    FieldName = ((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).RL_Legitt_Title,
+                                    FieldName = Model.Item.RL_Legitt_Title,
                                     ErrorMessage = "Partita IVA errata, inserire 11 caratteri numerici."
                                 };
                             }
@@ -471,25 +471,25 @@ namespace DichiarazioniOfflineWPF2017.Validation
                     }
 
                     // residenza rappresentante legale
-                    if (((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale.FlagPresDatiResidenza)
+                    if (Model.Item.Anagrafica.RappresentanteLegale.FlagPresDatiResidenza)
                     {
-                        errors = ((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale.IndirizzoResidenza.Validate(null);
+                        errors = Model.Item.Anagrafica.RappresentanteLegale.IndirizzoResidenza.Validate(null);
                         foreach (ValidationResult err in errors)
                         {
                             yield return new ValidationError()
                             {
-                                FieldName = string.Format("RESIDENZA {0}", ((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).RL_Legitt_Title),
+                                FieldName = string.Format("RESIDENZA {0}", Model.Item.RL_Legitt_Title),
                                 ErrorMessage = err.ErrorMessage
                             };
                         }
                         // Any state code other than "I" also requires the foreign city, on top of
                         // the address's own checks.
-                        if (((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale.IndirizzoResidenza.StatoPVComune.CodiceStato != "I" &&
-                            string.IsNullOrEmpty(((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale.IndirizzoResidenza.StatoPVComune.CittaEstero))
+                        if (Model.Item.Anagrafica.RappresentanteLegale.IndirizzoResidenza.StatoPVComune.CodiceStato != "I" &&
+                            string.IsNullOrEmpty(Model.Item.Anagrafica.RappresentanteLegale.IndirizzoResidenza.StatoPVComune.CittaEstero))
                         {
                             yield return new ValidationError()
                             {
-                                FieldName = string.Format("RESIDENZA {0}", ((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).RL_Legitt_Title),
+                                FieldName = string.Format("RESIDENZA {0}", Model.Item.RL_Legitt_Title),
                                 ErrorMessage = "Città estero obbligatoria"
                             };
                         }
@@ -498,7 +498,7 @@ namespace DichiarazioniOfflineWPF2017.Validation
 
                 // The holder's residence is checked unless FlagNoDichResidDichiarante is set.
                 // Contacts below are always checked.
-                if (!((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)(Model.Item)).FlagNoDichResidDichiarante)
+                if (!Model.Item.FlagNoDichResidDichiarante)
                 {
                     IEnumerable<ValidationResult> residenzaErrors = Model.Item.Anagrafica.Titolare.Residenza.Validate(null);
                     foreach (ValidationResult err in residenzaErrors)
@@ -510,7 +510,7 @@ namespace DichiarazioniOfflineWPF2017.Validation
                         };
                     }
                 }
-                IEnumerable<ValidationResult> ContattiErrors = ((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)(Model.Item)).Contatto.Validate(null);
+                IEnumerable<ValidationResult> ContattiErrors = Model.Item.Contatto.Validate(null);
                 foreach (ValidationResult err in ContattiErrors)
                 {
                     yield return new ValidationError()
@@ -648,7 +648,7 @@ namespace DichiarazioniOfflineWPF2017.Validation
 
                     // The check for a deceased person runs only for a declaration made by an
                     // entitled person (FlagLegittimato) that carries a death date.
-                    if ( ((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).FlagLegittimato && (((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).DataDecesso != null))
+                    if ( Model.Item.FlagLegittimato && (Model.Item.DataDecesso != null))
                         yield return new ValidationError()
                         {
                             FieldName = "E' RICOVERATO (ANNO IN CORSO) A CARICO SSN",
@@ -667,7 +667,7 @@ namespace DichiarazioniOfflineWPF2017.Validation
                         };
                     }
 
-                    if (((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).FlagLegittimato && (((DichiarazioniOfflineWPF2017.Model.BaseDichiarazione)Model.Item).DataDecesso != null))
+                    if (Model.Item.FlagLegittimato && (Model.Item.DataDecesso != null))
                         yield return new ValidationError()
                         {
                             FieldName = "E' RICOVERATO (ANNO IN CORSO) A CARICO PROPRIO",
@@ -675,14 +675,14 @@ namespace DichiarazioniOfflineWPF2017.Validation
                         };
                 }
                 // Verifico il paramentri di AE Ricoveri
-                if (Model.Item.DatiRicoveroAnnoInCorso.HasRicoveroCaricoSSN && ((RicoveriACCASPS)(Model.Item.DatiRicoveroAnnoInCorso)).DatiRicoveriCaricoSSN.Count <= 0)
+                if (Model.Item.DatiRicoveroAnnoInCorso.HasRicoveroCaricoSSN && Model.Item.DatiRicoveroAnnoInCorso.DatiRicoveriCaricoSSN.Count <= 0)
                     yield return new ValidationError()
                     {
                         FieldName = "E' STATO RICOVERATO (ANNO IN CORSO) A CARICO SSN",
                         ErrorMessage = "Inserire almeno un ricovero a carico SSN."
                     };
 
-                if (Model.Item.DatiRicoveroAnnoInCorso.HasRicoveroCaricoProprio && ((RicoveriACCASPS)(Model.Item.DatiRicoveroAnnoInCorso)).DatiRicoveriCaricoProprio.Count <= 0)
+                if (Model.Item.DatiRicoveroAnnoInCorso.HasRicoveroCaricoProprio && Model.Item.DatiRicoveroAnnoInCorso.DatiRicoveriCaricoProprio.Count <= 0)
                     yield return new ValidationError()
                     {
                         FieldName = "E' STATO RICOVERATO (ANNO IN CORSO) A CARICO PROPRIO",

@@ -64,7 +64,7 @@ namespace DichiarazioniOfflineWPF2017.Validation
             {
                 // The checks shared by all declarations are yielded first, so their errors come
                 // before the ones specific to this form.
-                IEnumerable<ValidationError> commonErrors = ValidationUtils.BaseDichCommonValidate(this.Model.Item as BaseDichiarazione);
+                IEnumerable<ValidationError> commonErrors = ValidationUtils.BaseDichCommonValidate(this.Model.Item);
 
                 foreach (var error in commonErrors)
                     yield return error;
@@ -72,13 +72,13 @@ namespace DichiarazioniOfflineWPF2017.Validation
 
                 // Representative data is validated only when a legal representative or an heir is
                 // declared. Otherwise only the holder's residence is checked.
-                if ((Model.Item as BaseDichiarazione).FlagPresRappLeg || (Model.Item as BaseDichiarazione).FlagLegittimato)
+                if (Model.Item.FlagPresRappLeg || Model.Item.FlagLegittimato)
                 {
                     string postFix = "RAPPRESENTANTE LEGALE";
-                    if ((Model.Item as BaseDichiarazione).FlagLegittimato)
+                    if (Model.Item.FlagLegittimato)
                         postFix = "LEGITTIMATO";
 
-                    IEnumerable<ValidationResult> validationResults = (Model.Item as BaseDichiarazione).Anagrafica.RappresentanteLegale.Validate(null);
+                    IEnumerable<ValidationResult> validationResults = Model.Item.Anagrafica.RappresentanteLegale.Validate(null);
 
                     foreach (ValidationResult validationResult in validationResults)
                         yield return new ValidationError() { FieldName = postFix, ErrorMessage = validationResult.ErrorMessage };
@@ -86,7 +86,7 @@ namespace DichiarazioniOfflineWPF2017.Validation
 
                     // Type 1 means a tax code and type 2 a VAT number. Any other value skips both
                     // identity checks.
-                    if ((Model.Item as BaseDichiarazione).Anagrafica.RappresentanteLegale.IdTipoCfPIva == 1)
+                    if (Model.Item.Anagrafica.RappresentanteLegale.IdTipoCfPIva == (int)TipoCF.CodiceFiscaleStandard)
                     {
                         bool hasError = false;
                         // The tax code can only be cross-checked once birth date, tax code,
@@ -94,18 +94,18 @@ namespace DichiarazioniOfflineWPF2017.Validation
                         // data" error replaces the whole block, including the overlap checks
                         // below.
                         if (
-                            ((Model.Item as BaseDichiarazione).Anagrafica.RappresentanteLegale as Persona).DataNascita.HasValue &&
-                            !string.IsNullOrEmpty(((Model.Item as BaseDichiarazione).Anagrafica.RappresentanteLegale as Persona).CodiceFiscale) &&
-                            !string.IsNullOrEmpty(((Model.Item as BaseDichiarazione).Anagrafica.RappresentanteLegale as Persona).Cognome) &&
-                            !string.IsNullOrEmpty(((Model.Item as BaseDichiarazione).Anagrafica.RappresentanteLegale as Persona).Nome)
+                            Model.Item.Anagrafica.RappresentanteLegale.DataNascita.HasValue &&
+                            !string.IsNullOrEmpty(Model.Item.Anagrafica.RappresentanteLegale.CodiceFiscale) &&
+                            !string.IsNullOrEmpty(Model.Item.Anagrafica.RappresentanteLegale.Cognome) &&
+                            !string.IsNullOrEmpty(Model.Item.Anagrafica.RappresentanteLegale.Nome)
                         )
                         {
                             try
                             {
-                                if (!Common.Utilities.ValidationUtils.CheckCodiceFiscale(((Model.Item as BaseDichiarazione).Anagrafica.RappresentanteLegale as Persona).CodiceFiscale,
-                                                                         ((Model.Item as BaseDichiarazione).Anagrafica.RappresentanteLegale as Persona).Cognome,
-                                                                         ((Model.Item as BaseDichiarazione).Anagrafica.RappresentanteLegale as Persona).Nome,
-                                                                         ((Model.Item as BaseDichiarazione).Anagrafica.RappresentanteLegale as Persona).DataNascita.Value))
+                                if (!Common.Utilities.ValidationUtils.CheckCodiceFiscale(Model.Item.Anagrafica.RappresentanteLegale.CodiceFiscale,
+                                                                         Model.Item.Anagrafica.RappresentanteLegale.Cognome,
+                                                                         Model.Item.Anagrafica.RappresentanteLegale.Nome,
+                                                                         Model.Item.Anagrafica.RappresentanteLegale.DataNascita.Value))
 
                                     hasError = true;
                             }
@@ -120,24 +120,24 @@ namespace DichiarazioniOfflineWPF2017.Validation
                                 yield return new ValidationError() { FieldName = postFix, ErrorMessage = "Incongruenza tra il codice fiscale inserito ed i dati anagrafici (nome - cognome - data di nascita)." };
 
                             //TITOLARE COINCIDE CON IL PRESENTATORE...? non si puà presentare se stessi...
-                            if ((Model.Item as BaseDichiarazione).IsRL_or_Legitt_Selected)
+                            if (Model.Item.IsRL_or_Legitt_Selected)
                             {
                                 // This is plain string equality: ordinal and case-sensitive, with
                                 // no trimming. It runs only when birth date, tax code, surname and
                                 // name are all present.
-                                if (((Model.Item as BaseDichiarazione).Presentatore as Persona).CodiceFiscale == ((Model.Item as BaseDichiarazione).Anagrafica.Titolare as Persona).CodiceFiscale)
-                                    yield return new ValidationError() { FieldName = "PRESENTATORE", ErrorMessage = string.Format("Il Presentatore non può coincidere con il soggetto Titolare della dichiarazione.") };
+                                if (Model.Item.Presentatore.CodiceFiscale == Model.Item.Anagrafica.Titolare.CodiceFiscale)
+                                    yield return new ValidationError() { FieldName = "PRESENTATORE", ErrorMessage = "Il Presentatore non può coincidere con il soggetto Titolare della dichiarazione." };
                             }
 
-                            if ((Model.Item as BaseDichiarazione).IsRL_or_Legitt_Selected)
+                            if (Model.Item.IsRL_or_Legitt_Selected)
                             {
                                 // Rappresentnate legale coincide con Titolare
-                                if (((Model.Item as BaseDichiarazione).Anagrafica.RappresentanteLegale as Persona).CodiceFiscale == ((Model.Item as BaseDichiarazione).Anagrafica.Titolare as Persona).CodiceFiscale)
+                                if (Model.Item.Anagrafica.RappresentanteLegale.CodiceFiscale == Model.Item.Anagrafica.Titolare.CodiceFiscale)
                                 {
                                     // The same label rule as postFix is used, and it is lowercased
                                     // inside the message text.
                                     string tipoSoggetto = string.Empty;
-                                    if ((Model.Item as BaseDichiarazione).FlagLegittimato)
+                                    if (Model.Item.FlagLegittimato)
                                         tipoSoggetto = "LEGITTIMATO";
                                     else
                                         tipoSoggetto = "RAPPRESENTANTE LEGALE";
@@ -149,34 +149,34 @@ namespace DichiarazioniOfflineWPF2017.Validation
                         else
                             yield return new ValidationError() { FieldName = postFix, ErrorMessage = "Dati anagrafici incompleti, inserire i campi (codice fiscale - nome - cognome - data di nascita)." };
                     }
-                    else if ((Model.Item as BaseDichiarazione).Anagrafica.RappresentanteLegale.IdTipoCfPIva == 2)
+                    else if (Model.Item.Anagrafica.RappresentanteLegale.IdTipoCfPIva == (int)TipoCF.PartitaIva)
                     {
-                        if (!Common.Utilities.ValidationUtils.ControllaPartitaIva((Model.Item as BaseDichiarazione).Anagrafica.RappresentanteLegale.PartitaIva))
+                        if (!Common.Utilities.ValidationUtils.ControllaPartitaIva(Model.Item.Anagrafica.RappresentanteLegale.PartitaIva))
                             yield return new ValidationError() { FieldName = postFix, ErrorMessage = "Partita IVA errata, inserire 11 caratteri numerici." };
                     }
 
 
-                    if ((Model.Item as BaseDichiarazione).Anagrafica.RappresentanteLegale.FlagPresDatiResidenza)
+                    if (Model.Item.Anagrafica.RappresentanteLegale.FlagPresDatiResidenza)
                     {
-                        IEnumerable<ValidationResult> residenzaValidationResults = (Model.Item as BaseDichiarazione).Anagrafica.RappresentanteLegale.IndirizzoResidenza.Validate(null);
+                        IEnumerable<ValidationResult> residenzaValidationResults = Model.Item.Anagrafica.RappresentanteLegale.IndirizzoResidenza.Validate(null);
 
                         foreach (ValidationResult validationResult in residenzaValidationResults)
                             yield return new ValidationError() { FieldName = "RESIDENZA " + postFix, ErrorMessage = validationResult.ErrorMessage };
 
                         // Any state code other than "I" needs the foreign city. This applies even
                         // when the generic address validation above passed.
-                        if ((Model.Item as BaseDichiarazione).Anagrafica.RappresentanteLegale.IndirizzoResidenza.StatoPVComune.CodiceStato != "I" && string.IsNullOrEmpty((Model.Item as BaseDichiarazione).Anagrafica.RappresentanteLegale.IndirizzoResidenza.StatoPVComune.CittaEstero))
+                        if (Model.Item.Anagrafica.RappresentanteLegale.IndirizzoResidenza.StatoPVComune.CodiceStato != "I" && string.IsNullOrEmpty(Model.Item.Anagrafica.RappresentanteLegale.IndirizzoResidenza.StatoPVComune.CittaEstero))
                             yield return new ValidationError() { FieldName = "RESIDENZA " + postFix, ErrorMessage = "Città estero obbligatoria" };
                     }
                 }
                 else
                 {
                     //Dichiarante è uno dei richiedenti
-                    if (!(Model.Item as BaseDichiarazione).FlagNoDichResidDichiarante)
+                    if (!Model.Item.FlagNoDichResidDichiarante)
                     {
                         // Here the declarant is the holder. Their residence is checked unless
                         // FlagNoDichResidDichiarante is set.
-                        IEnumerable<ValidationResult> validationResults = (Model.Item as BaseDichiarazione).Anagrafica.Titolare.Residenza.Validate(null);
+                        IEnumerable<ValidationResult> validationResults = Model.Item.Anagrafica.Titolare.Residenza.Validate(null);
 
                         foreach (ValidationResult validationResult in validationResults)
                             yield return new ValidationError() { FieldName = "RESIDENZA DICHIARANTE", ErrorMessage = validationResult.ErrorMessage };
@@ -185,7 +185,7 @@ namespace DichiarazioniOfflineWPF2017.Validation
 
 
                 // Contact data is checked on every path, whatever the branch above.
-                IEnumerable<ValidationResult> contattoValidationResults = (Model.Item as BaseDichiarazione).Contatto.Validate(null);
+                IEnumerable<ValidationResult> contattoValidationResults = Model.Item.Contatto.Validate(null);
                 foreach (ValidationResult validationResult in contattoValidationResults)
                     yield return new ValidationError() { FieldName = "CONTATTO", ErrorMessage = validationResult.ErrorMessage };
             }
@@ -200,35 +200,35 @@ namespace DichiarazioniOfflineWPF2017.Validation
             {
                 //Anno precedente:
                 //Se è stato ricoverato..inserire almeno un periodo
-                if ((Model.Item as BaseDichiarazione).RicoveroAnnoPrecedente.InPassatoGratuito && (Model.Item as BaseDichiarazione).RicoveroAnnoPrecedente.Periodi.Count == 0)
+                if (Model.Item.RicoveroAnnoPrecedente.InPassatoGratuito && Model.Item.RicoveroAnnoPrecedente.Periodi.Count == 0)
                     yield return new ValidationError() { FieldName = "RICOVERI ANNO PRECEDENTE", ErrorMessage = "Inserire almeno un periodo [E' stato ricoverato a titolo gratuito]" };
 
                 //Anno corrente:
                 //Se è stato ricoverato..inserire almeno un periodo
-                if ((Model.Item as BaseDichiarazione).RicoveroAnnoCorrente.InPassatoGratuito && (Model.Item as BaseDichiarazione).RicoveroAnnoCorrente.Periodi.Count == 0)
+                if (Model.Item.RicoveroAnnoCorrente.InPassatoGratuito && Model.Item.RicoveroAnnoCorrente.Periodi.Count == 0)
                     yield return new ValidationError() { FieldName = "RICOVERI ANNO CORRENTE", ErrorMessage = "Inserire almeno un periodo per la voce [E' stato ricoverato a titolo gratuito]" };
 
                 //Impossibile inserire un ricovero in corso se è presente un soggetto deceduto (FL_LEGITTIMATO = 1)
-                if ((Model.Item as BaseDichiarazione).RicoveroAnnoCorrente.AttualmenteRicoverato && (Model.Item as BaseDichiarazione).FlagLegittimato)
+                if (Model.Item.RicoveroAnnoCorrente.AttualmenteRicoverato && Model.Item.FlagLegittimato)
                     yield return new ValidationError() { FieldName = "RICOVERI ANNO CORRENTE", ErrorMessage = "Impossibile inserire un ricovero in corso in presenza di un soggetto deceduto." };
 
                 // A current stay needs its start date. Without it, the overlap check below is
                 // skipped, so this error is the only one reported for it.
-                if ((Model.Item as BaseDichiarazione).RicoveroAnnoCorrente.AttualmenteRicoverato && (Model.Item as BaseDichiarazione).RicoveroAnnoCorrente.DataAttualRicovero == null)
+                if (Model.Item.RicoveroAnnoCorrente.AttualmenteRicoverato && Model.Item.RicoveroAnnoCorrente.DataAttualRicovero == null)
                     yield return new ValidationError() { FieldName = "RICOVERI ANNO CORRENTE", ErrorMessage = "Inserire data inizio ricovero per la voce [E' ricoverato a titolo gratuito dal]" };
 
 
                 //Controlla che la data di ricovero non sia compresa tra le date di un periodo
-                if ((Model.Item as BaseDichiarazione).RicoveroAnnoCorrente.AttualmenteRicoverato && (Model.Item as BaseDichiarazione).RicoveroAnnoCorrente.DataAttualRicovero != null)
+                if (Model.Item.RicoveroAnnoCorrente.AttualmenteRicoverato && Model.Item.RicoveroAnnoCorrente.DataAttualRicovero != null)
                 {
                     // Every period is assumed to have both Dal and Al set, because .Value is read
                     // on them directly.
-                    foreach (Periodo item in (Model.Item as BaseDichiarazione).RicoveroAnnoCorrente.Periodi)
+                    foreach (Periodo item in Model.Item.RicoveroAnnoCorrente.Periodi)
                     {
                         // The start of the current stay must not fall inside a declared period of
                         // the current year. For example, periods 01/03–10/03 and 20/04–30/04 with
                         // a start of 05/03 give one error.
-                        if (ValidationUtils.IsBetween((Model.Item as BaseDichiarazione).RicoveroAnnoCorrente.DataAttualRicovero.Value, item.Dal.Value, item.Al.Value))
+                        if (ValidationUtils.IsBetween(Model.Item.RicoveroAnnoCorrente.DataAttualRicovero.Value, item.Dal.Value, item.Al.Value))
                         {
                             yield return new ValidationError() { FieldName = "PERIODO ERRATO", ErrorMessage = "La data di attuale ricovero è sovrapposta ai periodi di ricovero." };
                             // Only the first overlapping period is reported, so at most one error

@@ -90,20 +90,18 @@ namespace DichiarazioniOfflineWPF2017.Validation
                 }
                 // Contact details are validated in every case, and each error is reported under
                 // CONTATTI.
-                foreach (var ValidationResult in ((BaseDichiarazione)Model.Item).Contatto.Validate(null))
+                foreach (var ValidationResult in Model.Item.Contatto.Validate(null))
                 {
                     yield return new ValidationError { FieldName = "CONTATTI", ErrorMessage = ValidationResult.ErrorMessage };
                 }
-                if (((BaseDichiarazione)Model.Item).FlagPresRappLeg || ((BaseDichiarazione)Model.Item).FlagLegittimato)
+                if (Model.Item.FlagPresRappLeg || Model.Item.FlagLegittimato)
                 {
-                    foreach (var ValidationResult in ((BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale.Validate(null))
+                    foreach (var ValidationResult in Model.Item.Anagrafica.RappresentanteLegale.Validate(null))
                     {
-                        yield return new ValidationError { FieldName = ((BaseDichiarazione)Model.Item).RL_Legitt_Title, ErrorMessage = ValidationResult.ErrorMessage };
+                        yield return new ValidationError { FieldName = Model.Item.RL_Legitt_Title, ErrorMessage = ValidationResult.ErrorMessage };
                     }
-                    // Only type 1 is checked as a natural person. The casts below assume that
-                    // RappresentanteLegale is then a Persona; any other type throws
-                    // InvalidCastException while the errors are being enumerated.
-                    if (((BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale.IdTipoCfPIva == 1)
+                    // Only type 1 is checked as a natural person.
+                    if (Model.Item.Anagrafica.RappresentanteLegale.IdTipoCfPIva == (int)TipoCF.CodiceFiscaleStandard)
                     {
                         // A yield return cannot sit inside a try block that has a catch clause, so
                         // the outcome of the tax code check is kept in this flag and the error is
@@ -112,14 +110,14 @@ namespace DichiarazioniOfflineWPF2017.Validation
                         // All four fields must be filled in before the tax code can be compared
                         // with name, surname and birth date. If any is missing, only the
                         // incomplete-data error is returned.
-                        if (((Persona)((BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale).DataNascita != null &&
-                            !string.IsNullOrEmpty(((Persona)((BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale).CodiceFiscale) &&
-                            !string.IsNullOrEmpty(((Persona)((BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale).Cognome) &&
-                            !string.IsNullOrEmpty(((Persona)((BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale).Nome))
+                        if (Model.Item.Anagrafica.RappresentanteLegale.DataNascita != null &&
+                            !string.IsNullOrEmpty(Model.Item.Anagrafica.RappresentanteLegale.CodiceFiscale) &&
+                            !string.IsNullOrEmpty(Model.Item.Anagrafica.RappresentanteLegale.Cognome) &&
+                            !string.IsNullOrEmpty(Model.Item.Anagrafica.RappresentanteLegale.Nome))
                         {
                             try
                             {
-                                if (!Common.Utilities.ValidationUtils.CheckCodiceFiscale(((Persona)((BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale).CodiceFiscale, ((Persona)((BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale).Cognome, ((Persona)((BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale).Nome, ((Persona)((BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale).DataNascita.Value))
+                                if (!Common.Utilities.ValidationUtils.CheckCodiceFiscale(Model.Item.Anagrafica.RappresentanteLegale.CodiceFiscale, Model.Item.Anagrafica.RappresentanteLegale.Cognome, Model.Item.Anagrafica.RappresentanteLegale.Nome, Model.Item.Anagrafica.RappresentanteLegale.DataNascita.Value))
                                 {
                                     err = true;
                                 }
@@ -127,29 +125,29 @@ namespace DichiarazioniOfflineWPF2017.Validation
                             catch (ValidationException) { err = true; }
                             if (err)
                             {
-                                yield return new ValidationError { FieldName = ((BaseDichiarazione)Model.Item).RL_Legitt_Title, ErrorMessage = string.Format("Incongruenza tra il codice fiscale inserito ed i dati anagrafici (nome - cognome - data di nascita).", new object[0]) };
+                                yield return new ValidationError { FieldName = Model.Item.RL_Legitt_Title, ErrorMessage = "Incongruenza tra il codice fiscale inserito ed i dati anagrafici (nome - cognome - data di nascita)." };
                             }
 
                             // These identity checks run only when a representative or entitled
                             // person is selected. String equality is exact and case-sensitive.
-                            if (((BaseDichiarazione)Model.Item).IsRL_or_Legitt_Selected)
+                            if (Model.Item.IsRL_or_Legitt_Selected)
                             {
                                 //Presentatore ≠ Titolare
-                                if (((Persona)((BaseDichiarazione)Model.Item).Presentatore).CodiceFiscale == ((Persona)((BaseDichiarazione)Model.Item).Anagrafica.Titolare).CodiceFiscale)
+                                if (Model.Item.Presentatore.CodiceFiscale == Model.Item.Anagrafica.Titolare.CodiceFiscale)
                                 {
 
-                                    yield return new ValidationError { FieldName = "PRESENTATORE", ErrorMessage = string.Format("Il Presentatore non può coincidere con il soggetto Titolare della dichiarazione.", new object[0]) };
+                                    yield return new ValidationError { FieldName = "PRESENTATORE", ErrorMessage = "Il Presentatore non può coincidere con il soggetto Titolare della dichiarazione." };
                                 }
                             }
-                            if (((BaseDichiarazione)Model.Item).IsRL_or_Legitt_Selected)
+                            if (Model.Item.IsRL_or_Legitt_Selected)
                             {
                                 //Rapp. Legale ≠ Titolare CF
-                                if (((Persona)((BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale).CodiceFiscale == ((Persona)((BaseDichiarazione)Model.Item).Anagrafica.Titolare).CodiceFiscale)
+                                if (Model.Item.Anagrafica.RappresentanteLegale.CodiceFiscale == Model.Item.Anagrafica.Titolare.CodiceFiscale)
                                 {
                                     string CampoErrore = string.Empty;
                                     // When FlagLegittimato is set, the error is reported as
                                     // LEGITTIMATO even if FlagPresRappLeg is also set.
-                                    if (((BaseDichiarazione)Model.Item).FlagLegittimato)
+                                    if (Model.Item.FlagLegittimato)
                                     {
                                         CampoErrore = "LEGITTIMATO";
                                     }
@@ -163,17 +161,17 @@ namespace DichiarazioniOfflineWPF2017.Validation
                         }
                         else
                         {
-                            yield return new ValidationError { FieldName = ((BaseDichiarazione)Model.Item).RL_Legitt_Title, ErrorMessage = string.Format("Dati anagrafici incompleti, inserire i campi (codice fiscale - nome - cognome - data di nascita).", new object[0]) };
+                            yield return new ValidationError { FieldName = Model.Item.RL_Legitt_Title, ErrorMessage = "Dati anagrafici incompleti, inserire i campi (codice fiscale - nome - cognome - data di nascita)." };
                         }
                     }
 
                     // The representative's residence is validated whenever its flag is set,
                     // whatever the IdTipoCfPIva value.
-                    if (((BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale.FlagPresDatiResidenza)
+                    if (Model.Item.Anagrafica.RappresentanteLegale.FlagPresDatiResidenza)
                     {
-                        foreach (var ValidationResult in ((BaseDichiarazione)Model.Item).Anagrafica.RappresentanteLegale.IndirizzoResidenza.Validate(null))
+                        foreach (var ValidationResult in Model.Item.Anagrafica.RappresentanteLegale.IndirizzoResidenza.Validate(null))
                         {
-                            yield return new ValidationError { FieldName = string.Format("RESIDENZA {0}", ((BaseDichiarazione)Model.Item).RL_Legitt_Title), ErrorMessage = ValidationResult.ErrorMessage };
+                            yield return new ValidationError { FieldName = string.Format("RESIDENZA {0}", Model.Item.RL_Legitt_Title), ErrorMessage = ValidationResult.ErrorMessage };
                         }
                     }
                 }
@@ -181,17 +179,17 @@ namespace DichiarazioniOfflineWPF2017.Validation
                 {
                     // The holder's residence is validated only when there is no representative or
                     // entitled person and FlagNoDichResidDichiarante is off.
-                    if (!((BaseDichiarazione)Model.Item).FlagNoDichResidDichiarante)
+                    if (!Model.Item.FlagNoDichResidDichiarante)
                     {
-                        foreach (var ValidationResult in ((BaseDichiarazione)Model.Item).Anagrafica.Titolare.Residenza.Validate(null))
+                        foreach (var ValidationResult in Model.Item.Anagrafica.Titolare.Residenza.Validate(null))
                         {
                             yield return new ValidationError { FieldName = "RESIDENZA DICHIARANTE", ErrorMessage = ValidationResult.ErrorMessage };
                         }
                         // For country code "I", an empty postal code or one not five characters
                         // long is rejected here. For example, "001234" and "001" fail.
-                        if (((BaseDichiarazione)Model.Item).Anagrafica.Titolare.Residenza.StatoPVComune.CodiceStato == "I" &&
-                            (string.IsNullOrEmpty(((BaseDichiarazione)Model.Item).Anagrafica.Titolare.Residenza.Cap) ||
-                            ((BaseDichiarazione)Model.Item).Anagrafica.Titolare.Residenza.Cap.Length != 5))
+                        if (Model.Item.Anagrafica.Titolare.Residenza.StatoPVComune.CodiceStato == "I" &&
+                            (string.IsNullOrEmpty(Model.Item.Anagrafica.Titolare.Residenza.Cap) ||
+                            Model.Item.Anagrafica.Titolare.Residenza.Cap.Length != 5))
                         {
                             yield return new ValidationError { FieldName = "RESIDENZA DICHIARANTE", ErrorMessage = "CAP errato, inserire un cap di cinque cifre." };
                         }
