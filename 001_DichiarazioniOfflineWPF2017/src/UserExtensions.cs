@@ -9,17 +9,13 @@ namespace DichiarazioniOfflineWPF2017
         public static string GetDomain()
         {
             var domainUser = WindowsIdentity.GetCurrent().Name;
-            var domain = domainUser.Substring(0, domainUser.IndexOf(@"\"));
-
-            return domain;
+            return domainUser.Substring(0, domainUser.IndexOf(@"\"));
         }
 
         public static string GetUserName()
         {
             var domainUser = WindowsIdentity.GetCurrent().Name;
-            var username = domainUser.Substring(domainUser.IndexOf(@"\") + 1);
-
-            return username;
+            return domainUser.Substring(domainUser.IndexOf(@"\") + 1);
         }
 
         public static string GetUserNameFormattedSC()

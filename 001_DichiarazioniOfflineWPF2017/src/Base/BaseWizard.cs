@@ -126,9 +126,9 @@ namespace DichiarazioniOfflineWPF2017.Base
                 {
                     // Matches the lookup Id, as a string, against IdSede and takes the first hit;
                     // with no match, CodiceSede keeps its value.
-                    var ListaSedi = listaSedi.Where(x => x.Id.ToString() == item.EstremiPensione.IdSede).FirstOrDefault();
-                    if (ListaSedi != null)
-                        item.EstremiPensione.CodiceSede = ListaSedi.Codice;
+                    var sede = listaSedi.Where(x => x.Id.ToString() == item.EstremiPensione.IdSede).FirstOrDefault();
+                    if (sede != null)
+                        item.EstremiPensione.CodiceSede = sede.Codice;
                 }
 
                 //Per la tipologia di StatoPaeseNascita inizializzo il campo StatoPVComuneNascita.DesStato 
@@ -137,9 +137,9 @@ namespace DichiarazioniOfflineWPF2017.Base
                 {
                     // Matches Codice, as a string, against CodiceStato; with no match, DesStato
                     // keeps its value.
-                    var CodStatiNasciata = StatiComuneNascita.Where(x => x.Codice.ToString() == item.Anagrafica.RappresentanteLegale.StatoPVComuneNascita.CodiceStato).FirstOrDefault();
-                    if (CodStatiNasciata != null)
-                        item.Anagrafica.RappresentanteLegale.StatoPVComuneNascita.DesStato = CodStatiNasciata.Descrizione;
+                    var statoNascita = StatiComuneNascita.Where(x => x.Codice.ToString() == item.Anagrafica.RappresentanteLegale.StatoPVComuneNascita.CodiceStato).FirstOrDefault();
+                    if (statoNascita != null)
+                        item.Anagrafica.RappresentanteLegale.StatoPVComuneNascita.DesStato = statoNascita.Descrizione;
                 }
             }
         }

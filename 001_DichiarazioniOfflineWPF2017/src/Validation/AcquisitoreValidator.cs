@@ -41,8 +41,7 @@ namespace DichiarazioniOfflineWPF2017.Validation
                     {
                         // A false result and a ValidationException both lead to the same single
                         // mismatch error, so the caller cannot tell them apart.
-                        bool isCfOk = ValidationUtils.CheckCodiceFiscale(Model.Item.CodiceFiscale, Model.Item.Cognome, Model.Item.Nome,(DateTime)Model.Item.DataNascita);
-                        if (!isCfOk)
+                        if (!ValidationUtils.CheckCodiceFiscale(Model.Item.CodiceFiscale, Model.Item.Cognome, Model.Item.Nome, (DateTime)Model.Item.DataNascita))
                             isCfError = true;
                     }
                     catch (ValidationException)

@@ -265,7 +265,7 @@ namespace DichiarazioniOfflineWPF2017.Validation
                         // case and spaces.
                         if (Model.Item.Presentatore.CodiceFiscale == Model.Item.Anagrafica.Titolare.CodiceFiscale)
                         {
-                            yield return new ValidationError { FieldName = "PRESENTATORE", ErrorMessage = string.Format("Il Presentatore non può coincidere con il soggetto Titolare della dichiarazione.") };
+                            yield return new ValidationError { FieldName = "PRESENTATORE", ErrorMessage = "Il Presentatore non può coincidere con il soggetto Titolare della dichiarazione." };
                         }
 
 

@@ -411,15 +411,15 @@ namespace DichiarazioniOfflineWPF2017.Validation
                 {
                     // The letter is upper-cased before the table lookup, so lower and upper case
                     // give the same value.
-                    int valCF = int.Parse(LookupUtils.LookupDecodeCharToInt[Model.Item.StringaValue.Substring(15, 1).ToUpper()].ToString());
-                    int val1 = int.Parse(Model.Item.StringaValue.Substring(16, 1).ToString());
-                    int val2 = int.Parse(Model.Item.StringaValue.Substring(17, 1).ToString());
-                    int val3 = int.Parse(Model.Item.StringaValue.Substring(18, 1).ToString());
-                    int val4 = int.Parse(Model.Item.StringaValue.Substring(19, 1).ToString());
-                    int val5 = int.Parse(Model.Item.StringaValue.Substring(20, 1).ToString());
-                    int val6 = int.Parse(Model.Item.StringaValue.Substring(21, 1).ToString());
-                    int val7 = int.Parse(Model.Item.StringaValue.Substring(22, 1).ToString());
-                    int val8 = int.Parse(Model.Item.StringaValue.Substring(23, 1).ToString());
+                    int valCF = LookupUtils.LookupDecodeCharToInt[Model.Item.StringaValue.Substring(15, 1).ToUpper()];
+                    int val1 = int.Parse(Model.Item.StringaValue.Substring(16, 1));
+                    int val2 = int.Parse(Model.Item.StringaValue.Substring(17, 1));
+                    int val3 = int.Parse(Model.Item.StringaValue.Substring(18, 1));
+                    int val4 = int.Parse(Model.Item.StringaValue.Substring(19, 1));
+                    int val5 = int.Parse(Model.Item.StringaValue.Substring(20, 1));
+                    int val6 = int.Parse(Model.Item.StringaValue.Substring(21, 1));
+                    int val7 = int.Parse(Model.Item.StringaValue.Substring(22, 1));
+                    int val8 = int.Parse(Model.Item.StringaValue.Substring(23, 1));
                     // Weights run from 16 to 24, matching each character's index. With digits all
                     // 1 at 16-23, those digits add 17+18+...+24 = 164. The letter value v adds
                     // 16*v, so the table index is (164 + 16*v) % 26.
@@ -468,12 +468,12 @@ namespace DichiarazioniOfflineWPF2017.Validation
                     && ValidationUtils.IsNumeric(Model.Item.StringaValue.Substring(19, 1))
                     && ValidationUtils.IsNumeric(Model.Item.StringaValue.Substring(20, 1)))
                 {
-                    int valCF = int.Parse(LookupUtils.LookupDecodeCharToInt[Model.Item.StringaValue.Substring(15, 1).ToUpper()].ToString());
-                    int val1 = int.Parse(Model.Item.StringaValue.Substring(16, 1).ToString());
-                    int val2 = int.Parse(Model.Item.StringaValue.Substring(17, 1).ToString());
-                    int val3 = int.Parse(Model.Item.StringaValue.Substring(18, 1).ToString());
-                    int val4 = int.Parse(Model.Item.StringaValue.Substring(19, 1).ToString());
-                    int val5 = int.Parse(Model.Item.StringaValue.Substring(20, 1).ToString());
+                    int valCF = LookupUtils.LookupDecodeCharToInt[Model.Item.StringaValue.Substring(15, 1).ToUpper()];
+                    int val1 = int.Parse(Model.Item.StringaValue.Substring(16, 1));
+                    int val2 = int.Parse(Model.Item.StringaValue.Substring(17, 1));
+                    int val3 = int.Parse(Model.Item.StringaValue.Substring(18, 1));
+                    int val4 = int.Parse(Model.Item.StringaValue.Substring(19, 1));
+                    int val5 = int.Parse(Model.Item.StringaValue.Substring(20, 1));
                     valCF = valCF * 16;
                     val1 = val1 * 17;
                     val2 = val2 * 18;
