@@ -439,11 +439,10 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                         vm.IsSollecito = dich.Stringa.IsSollecito;
                         // The package year comes from the AnnoCampagna setting: with AnnoCampagna
                         // N, a sollecito uses N-1 and any other declaration uses N.
-                        // Convert.ToInt32 throws if the setting is not an integer.
                         if (vm.IsSollecito)
-                            vm.Anno = Convert.ToInt32(Properties.Settings.Default.AnnoCampagna.ToString()) - 1;
+                            vm.Anno = Properties.Settings.Default.AnnoCampagna - 1;
                         else
-                            vm.Anno = Convert.ToInt32(Properties.Settings.Default.AnnoCampagna.ToString());
+                            vm.Anno = Properties.Settings.Default.AnnoCampagna;
                         /*ed un fake Package*/
                         var pack = vm.CreateNewPackageObj();
                         pack.Fornitore = DichiarazioniBL.AnagraficaFornitoreGet();
@@ -1013,7 +1012,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
         /// <summary>
         /// Specific validation (must override)
         /// </summary>
-        protected override IValidator GetValidator() { return (IValidator)new ACC_AS_PS_Validator(this); }
+        protected override IValidator GetValidator() { return new ACC_AS_PS_Validator(this); }
 
         /// <summary>
         /// A successful base validation triggers no extra action for this declaration.

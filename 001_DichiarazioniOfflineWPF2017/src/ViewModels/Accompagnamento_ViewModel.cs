@@ -164,10 +164,9 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
 
                         cpvm.IsSollecito = Item.Stringa.IsSollecito;
                         // A reminder belongs to the previous campaign, so its package year is
-                        // AnnoCampagna minus 1. AnnoCampagna must hold an integer or
-                        // Convert.ToInt32 throws.
-                        if (cpvm.IsSollecito) cpvm.Anno = Convert.ToInt32(Settings.Default.AnnoCampagna.ToString()) - 1;
-                        else cpvm.Anno = Convert.ToInt32(Settings.Default.AnnoCampagna.ToString());
+                        // AnnoCampagna minus 1.
+                        if (cpvm.IsSollecito) cpvm.Anno = Settings.Default.AnnoCampagna - 1;
+                        else cpvm.Anno = Settings.Default.AnnoCampagna;
 
                         var package = cpvm.CreateNewPackageObj();
                         package.Fornitore = DichiarazioniBL.AnagraficaFornitoreGet();

@@ -76,8 +76,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
             {
                 if ((this.Item != null) && (this.Item.DataNascita != null))
                 {
-                    var itemData = this.Item.DataNascita;
-                    return  (DateTime)itemData;
+                    return this.Item.DataNascita;
                 }
                 else
                     return null;

@@ -170,7 +170,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                     DichiarazioniResult = new ObservableCollection<object>(DichiarazioniBL.LoadDichToPack(Anno).ToList());
                     // Any year other than the configured campaign year counts as a reminder
                     // (sollecito). The package then gets TipoCampagna "2".
-                    IsSollecito = !(Anno == Convert.ToInt32(Properties.Settings.Default.AnnoCampagna));
+                    IsSollecito = Anno != Properties.Settings.Default.AnnoCampagna;
                 }
                 catch (Exception ex)
                 {

@@ -527,12 +527,11 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                         var objCPvm = new CreatePackageViewModel();
                         objCPvm.IsSollecito = Item.Stringa.IsSollecito;
                         // A reminder declaration is packaged under the previous campaign year:
-                        // with AnnoCampagna N, Anno is N - 1. A non-numeric AnnoCampagna throws
-                        // FormatException, which is logged and rethrown below.
+                        // with AnnoCampagna N, Anno is N - 1.
                         if (objCPvm.IsSollecito)
-                            objCPvm.Anno = Convert.ToInt32(Settings.Default.AnnoCampagna.ToString()) - 1;
+                            objCPvm.Anno = Settings.Default.AnnoCampagna - 1;
                         else
-                            objCPvm.Anno = Convert.ToInt32(Settings.Default.AnnoCampagna.ToString());
+                            objCPvm.Anno = Settings.Default.AnnoCampagna;
 
                         var p = objCPvm.CreateNewPackageObj();
                         p.Fornitore = DichiarazioniBL.AnagraficaFornitoreGet();
@@ -793,7 +792,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                             if (result == VALIDATION_RESULT.Valid || result == VALIDATION_RESULT.Warning)
                             {
                                 if (result == VALIDATION_RESULT.Warning)
-                                    save = DialogService.ShowMessageBox("Procedere comunque con il salvataggio dei dati?", "SALVATAGGIO DICHIARAZIONE CON WARNINGS", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes ? true : false;
+                                    save = DialogService.ShowMessageBox("Procedere comunque con il salvataggio dei dati?", "SALVATAGGIO DICHIARAZIONE CON WARNINGS", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes;
                                 else
                                     save = true;
                             }

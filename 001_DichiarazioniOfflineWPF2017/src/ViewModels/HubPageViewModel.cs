@@ -231,7 +231,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels {
                             break;
                     }
 
-                    if (!loaded) DialogService.ShowMessageBox("Il modello richiesto non è ancora disponibile.", "MODELLO MANCANTE", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    if (!loaded) DialogService.ShowMessageBox("Il modello richiesto non è ancora disponibile.", "MODELLO MANCANTE", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             } catch (Exception ex) {
                 Logger.LogError("Errore in OnNewDicCommand", ex);
@@ -345,7 +345,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels {
                         // A supplier must exist before a declaration can be created. The result of
                         // the supplier dialog decides whether the model-selection step runs.
                         if (!DichiarazioniBL.AnagraficaFornitoreExist()) {
-                            DialogService.ShowMessageBox("Prima di procedere all'inserimento di una nuova dichiarazione è richiesto l'inserimento dei dati anagrafici del fornitore.", "DATI FRONITORE MANCANTI", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                            DialogService.ShowMessageBox("Prima di procedere all'inserimento di una nuova dichiarazione è richiesto l'inserimento dei dati anagrafici del fornitore.", "DATI FRONITORE MANCANTI", MessageBoxButton.OK, MessageBoxImage.Warning);
 
                             using (AnagraficaFornitoreDialogDirector dlg = new AnagraficaFornitoreDialogDirector(new AnagraficaFornitore() { IsNew = true })) {
                                 // .Value requires ShowDialog to return a value. A null result
@@ -436,16 +436,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels {
         }
         #endregion
         #region Events
-        private EventHandler _RequestClose;
-        public event EventHandler RequestClose {
-            // Lock-free subscribe: read the delegate, combine, and swap it in only if the field
-            // still holds what was read. If another thread changed it in between, CompareExchange
-            // returns the newer value and the loop retries, so no concurrent subscription is lost.
-            add { var handler = _RequestClose; EventHandler priorHandler; do { priorHandler = handler; EventHandler newHandler = (EventHandler)Delegate.Combine(priorHandler, value); handler = System.Threading.Interlocked.CompareExchange(ref _RequestClose, newHandler, priorHandler); } while(handler != priorHandler); } 
-            // Same retry loop as add, using Delegate.Remove, so a concurrent add or remove is not
-            // overwritten.
-            remove { var handler = _RequestClose; EventHandler priorHandler; do { priorHandler = handler; EventHandler newHandler = (EventHandler)Delegate.Remove(priorHandler, value); handler = System.Threading.Interlocked.CompareExchange(ref _RequestClose, newHandler, priorHandler); } while(handler != priorHandler); } 
-        }
+        public event EventHandler RequestClose;
         #endregion
 
         #region Private Events
@@ -479,7 +470,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels {
             using (var mon = new TraceMonitor(MethodBase.GetCurrentMethod())) {
                 // Copied to a local so that an unsubscribe between the null check and the call
                 // cannot leave a null delegate to invoke.
-                var handler = _RequestClose;
+                var handler = RequestClose;
                 if (handler != null)
                     handler(this, EventArgs.Empty);
             }

@@ -175,7 +175,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                             // the insert returns true. Otherwise the dialog stays open with an
                             // error message.
                             DialogService.ShowMessageBox("Salvataggio dichiarazione eseguito correttamente.", "SALVA DICHIARAZIONE", MessageBoxButton.OK,
-                                MessageBoxImage.Asterisk);
+                                MessageBoxImage.Information);
 
                             // Stampa dichiarazione
                             OnStampa(null);
@@ -234,12 +234,11 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
 
                         var package = new CreatePackageViewModel();
                         package.IsSollecito = Item.Stringa.IsSollecito;
-                        // A reminder is packaged under the campaign year minus one. AnnoCampagna
-                        // must be integer text or Convert throws.
+                        // A reminder is packaged under the campaign year minus one.
                         if (package.IsSollecito)
-                            package.Anno = Convert.ToInt32(Settings.Default.AnnoCampagna.ToString()) - 1;
+                            package.Anno = Settings.Default.AnnoCampagna - 1;
                         else
-                            package.Anno = Convert.ToInt32(Settings.Default.AnnoCampagna.ToString());
+                            package.Anno = Settings.Default.AnnoCampagna;
 
                         // The package carries the supplier data and only this one declaration.
                         var packageObj = package.CreateNewPackageObj();
@@ -260,7 +259,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                         // results are returned to the caller either way.
                         if (validationResult == VALIDATION_RESULT.Valid && !silent)
                             DialogService.ShowMessageBox("La dichiarazione è stata validata con successo.", "VALIDA DICHIARAZIONE", MessageBoxButton.OK,
-                                MessageBoxImage.Asterisk);
+                                MessageBoxImage.Information);
                     }
                 }
             }
@@ -382,7 +381,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                                         break;
                                     }
                                     DialogService.ShowMessageBox("Cancellazione dichiarazione eseguita.", "CANCELLA DICHIARAZIONE", MessageBoxButton.OK,
-                                        MessageBoxImage.Asterisk);
+                                        MessageBoxImage.Information);
 
                                     IsEditComplete = true;
                                     OnCloseDialogCommand(null);

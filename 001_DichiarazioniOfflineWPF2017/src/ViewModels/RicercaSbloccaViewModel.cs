@@ -115,9 +115,8 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
         {
             using (new TraceMonitor(MethodBase.GetCurrentMethod()))
             {
-                // The search year defaults to the campaign year from settings; this fails if that
-                // setting is not a whole number.
-                this.Item.AnnoEmissione = Convert.ToInt32(Properties.Settings.Default.AnnoCampagna);
+                // The search year defaults to the campaign year from settings.
+                this.Item.AnnoEmissione = Properties.Settings.Default.AnnoCampagna;
             }
         }
 
@@ -399,7 +398,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
 
                             this.SetDichiarazioniResult();
 
-                            this.DialogService.ShowMessageBox("La dichiarazione è stata rispristinata correttamente.", "RIPRISTINA DICHIARAZIONE", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                            this.DialogService.ShowMessageBox("La dichiarazione è stata rispristinata correttamente.", "RIPRISTINA DICHIARAZIONE", MessageBoxButton.OK, MessageBoxImage.Information);
                         }
                     }
                 }
@@ -434,7 +433,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
 
                             this.SetDichiarazioniResult();
 
-                            this.DialogService.ShowMessageBox("Sblocco della dichiarazione eseguita correttamente.", "SBLOCCA DICHIARAZIONE", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                            this.DialogService.ShowMessageBox("Sblocco della dichiarazione eseguita correttamente.", "SBLOCCA DICHIARAZIONE", MessageBoxButton.OK, MessageBoxImage.Information);
                         }
                     }
 
@@ -468,7 +467,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
 
                             this.SetDichiarazioniResult();
 
-                            this.DialogService.ShowMessageBox("La dichiarazione è stata annullata correttamente.", "ANNULLA DICHIARAZIONE", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                            this.DialogService.ShowMessageBox("La dichiarazione è stata annullata correttamente.", "ANNULLA DICHIARAZIONE", MessageBoxButton.OK, MessageBoxImage.Information);
                         }
                     }
 

@@ -198,7 +198,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                     Package package = (param as Package) ?? (SelectedPackage as Package);
                     if (package == null)
                     {
-                        DialogService.ShowMessageBox("Nessun pacchetto selezionato.", "SBLOCCA PACCHETTO", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                        DialogService.ShowMessageBox("Nessun pacchetto selezionato.", "SBLOCCA PACCHETTO", MessageBoxButton.OK, MessageBoxImage.Information);
                         return;
                     }
 
@@ -236,7 +236,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                     if (fileSpostati)
                         DialogService.ShowMessageBox("Sblocco del pacchetto eseguito correttamente.", "SBLOCCA PACCHETTO", MessageBoxButton.OK, MessageBoxImage.Information);
                     else
-                        DialogService.ShowMessageBox(string.Format("Il pacchetto è stato sbloccato, ma non è stato possibile spostare i suoi file da {0} a {1}.", FileUtils.FormatPathPacchetti(FileUtils.PacchettiDirectory.Creati), FileUtils.FormatPathPacchetti(FileUtils.PacchettiDirectory.Sbloccati)), "SBLOCCA PACCHETTO", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                        DialogService.ShowMessageBox(string.Format("Il pacchetto è stato sbloccato, ma non è stato possibile spostare i suoi file da {0} a {1}.", FileUtils.FormatPathPacchetti(FileUtils.PacchettiDirectory.Creati), FileUtils.FormatPathPacchetti(FileUtils.PacchettiDirectory.Sbloccati)), "SBLOCCA PACCHETTO", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
             }
             catch (Exception ex)

@@ -322,10 +322,10 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
 
                             // Zero here means none of the selected files still existed.
                             if (CheckedPackages == 0)
-                                _dialogService.ShowMessageBox("Nessun pacchetto da controllare.", "VERIFICA PACCHETTI", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk);
+                                _dialogService.ShowMessageBox("Nessun pacchetto da controllare.", "VERIFICA PACCHETTI", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
                         }
                         else
-                            _dialogService.ShowMessageBox("Nessun file selezionato.", "VERIFICA PACCHETTI", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk);
+                            _dialogService.ShowMessageBox("Nessun file selezionato.", "VERIFICA PACCHETTI", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
                     }
                 }
 
