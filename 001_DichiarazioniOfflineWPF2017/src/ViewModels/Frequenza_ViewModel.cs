@@ -166,8 +166,8 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                 {
                     // Every role except declaring parent discards the other-parent data.
                     Item.FlagDatiAltroGenitore = false;
-                    Item.Anagrafica.RappresentanteLegale.IdInQualitaDi = 4;
-                    InQualitaDi = 4;                    
+                    Item.Anagrafica.RappresentanteLegale.IdInQualitaDi = (int)ModelEnum.TIPOLOGIA_INQUALITADI.GenitoreAffidatario;
+                    InQualitaDi = (int)ModelEnum.TIPOLOGIA_INQUALITADI.GenitoreAffidatario;                    
                 }
 
                 NotifyPropertyChanged("FlagAffidatario");
@@ -188,8 +188,8 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                 if (_FlagAmmSost)
                 {
                     Item.FlagDatiAltroGenitore = false;
-                    Item.Anagrafica.RappresentanteLegale.IdInQualitaDi = 6;
-                    InQualitaDi = 6;
+                    Item.Anagrafica.RappresentanteLegale.IdInQualitaDi = (int)ModelEnum.TIPOLOGIA_INQUALITADI.AmministratoreDiSostegno;
+                    InQualitaDi = (int)ModelEnum.TIPOLOGIA_INQUALITADI.AmministratoreDiSostegno;
                 }
                 NotifyPropertyChanged("FlagAmmSost");
                 NotifyPropertyChanged("IsFlagAltroGenitoreEnabled");
@@ -209,8 +209,8 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                 if (_FlagCuratore)
                 {
                     Item.FlagDatiAltroGenitore = false;
-                    Item.Anagrafica.RappresentanteLegale.IdInQualitaDi = 7;
-                    InQualitaDi = 7;
+                    Item.Anagrafica.RappresentanteLegale.IdInQualitaDi = (int)ModelEnum.TIPOLOGIA_INQUALITADI.CuratoreSpeciale;
+                    InQualitaDi = (int)ModelEnum.TIPOLOGIA_INQUALITADI.CuratoreSpeciale;
                 }
 
                 NotifyPropertyChanged("FlagCuratore");
@@ -232,8 +232,8 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                 // was.
                 if (_FlagGenitoreDichiarante)
                 {                    
-                    Item.Anagrafica.RappresentanteLegale.IdInQualitaDi = 1;
-                    InQualitaDi = 1;
+                    Item.Anagrafica.RappresentanteLegale.IdInQualitaDi = (int)ModelEnum.TIPOLOGIA_INQUALITADI.GenitoreEsercitanteUnicamente;
+                    InQualitaDi = (int)ModelEnum.TIPOLOGIA_INQUALITADI.GenitoreEsercitanteUnicamente;
                 }
                 NotifyPropertyChanged("FlagGenitoreDichiarante");
                 NotifyPropertyChanged("IsFlagAltroGenitoreEnabled");
@@ -253,8 +253,8 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                 if (_FlagGenitoreUnico)
                 {
                     Item.FlagDatiAltroGenitore = false;
-                    Item.Anagrafica.RappresentanteLegale.IdInQualitaDi = 3;
-                    InQualitaDi = 3;
+                    Item.Anagrafica.RappresentanteLegale.IdInQualitaDi = (int)ModelEnum.TIPOLOGIA_INQUALITADI.GenitoreUnico;
+                    InQualitaDi = (int)ModelEnum.TIPOLOGIA_INQUALITADI.GenitoreUnico;
                 }
                 NotifyPropertyChanged("FlagGenitoreUnico");
                 NotifyPropertyChanged("IsFlagAltroGenitoreEnabled");
@@ -272,7 +272,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
             {
                 _FlagNonComunicataVariazioneIstituto = value;
                 if (_FlagNonComunicataVariazioneIstituto)
-                    Item.IdTipoCambioIstituto = 2;
+                    Item.IdTipoCambioIstituto = (int)ModelEnum.TIPOLOGIA_VARIAZIONE_ISTITUTO.VARIAZIONE_NON_COMUNICATA;
                 NotifyPropertyChanged("FlagNonComunicataVariazioneIstituto");
             }
         }
@@ -288,7 +288,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
             {
                 _FlagNoVariazioneIstituto = value;
                 if (_FlagNoVariazioneIstituto)
-                    Item.IdTipoCambioIstituto = 0;
+                    Item.IdTipoCambioIstituto = (int)ModelEnum.TIPOLOGIA_VARIAZIONE_ISTITUTO.NESSUNA_VARIAZIONE_ISTITUTO;
                 NotifyPropertyChanged("FlagNoVariazioneIstituto");
             }
         }
@@ -306,8 +306,8 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                 if (_FlagTutore)
                 {
                     Item.FlagDatiAltroGenitore = false;
-                    Item.Anagrafica.RappresentanteLegale.IdInQualitaDi = 5;
-                    InQualitaDi = 5;
+                    Item.Anagrafica.RappresentanteLegale.IdInQualitaDi = (int)ModelEnum.TIPOLOGIA_INQUALITADI.Tutore;
+                    InQualitaDi = (int)ModelEnum.TIPOLOGIA_INQUALITADI.Tutore;
                 }
                 NotifyPropertyChanged("FlagTutore");
                 NotifyPropertyChanged("IsFlagAltroGenitoreEnabled");
@@ -325,7 +325,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
             {
                 _FlagVariazioneIstituto = value;
                 if (_FlagVariazioneIstituto)
-                    Item.IdTipoCambioIstituto = 1;
+                    Item.IdTipoCambioIstituto = (int)ModelEnum.TIPOLOGIA_VARIAZIONE_ISTITUTO.VARIAZIONE_ISTITUTO;
                 NotifyPropertyChanged("FlagVariazioneIstituto");
             }
         }
@@ -423,27 +423,27 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                 FlagCuratore = false;
 
                 // A role code outside 1 to 7 leaves every role flag false.
-                switch (Item.Anagrafica.RappresentanteLegale.IdInQualitaDi)
+                switch ((ModelEnum.TIPOLOGIA_INQUALITADI)Item.Anagrafica.RappresentanteLegale.IdInQualitaDi)
                 {
-                    case 1://GENITORE DICHIARANTE
+                    case ModelEnum.TIPOLOGIA_INQUALITADI.GenitoreEsercitanteUnicamente://GENITORE DICHIARANTE
                     // Codes 1 and 2 both select the declaring parent. FlagGenitoreDichiarante then
                     // writes 1, so code 2 does not survive a load.
-                    case 2:
+                    case ModelEnum.TIPOLOGIA_INQUALITADI.GenitoreTutoreMinore:
                         FlagGenitoreDichiarante = true;
                         break;
-                    case 3:
+                    case ModelEnum.TIPOLOGIA_INQUALITADI.GenitoreUnico:
                         FlagGenitoreUnico = true;
                         break;
-                    case 4://AFFIDATARIO
+                    case ModelEnum.TIPOLOGIA_INQUALITADI.GenitoreAffidatario://AFFIDATARIO
                         FlagAffidatario = true;
                         break;
-                    case 5://TUTORE
+                    case ModelEnum.TIPOLOGIA_INQUALITADI.Tutore://TUTORE
                         FlagTutore = true;
                         break;
-                    case 6://AMM. SOST.
+                    case ModelEnum.TIPOLOGIA_INQUALITADI.AmministratoreDiSostegno://AMM. SOST.
                         FlagAmmSost = true;
                         break;
-                    case 7:
+                    case ModelEnum.TIPOLOGIA_INQUALITADI.CuratoreSpeciale:
                         FlagCuratore = true;
                         break;
                     default:
@@ -587,7 +587,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
 
                 // Step 1 is skipped when FlagDatiAltroGenitore is false. PreviousStep applies the
                 // same rule in the other direction, so both must change together.
-                if (CurrentStep == 1 && !Item.FlagDatiAltroGenitore)
+                if (CurrentStep == (int)WIZARD_ICRIC_FRQ_STEPS.Step2_AltroGenitore && !Item.FlagDatiAltroGenitore)
                 {
                     CurrentStep += 1;
                     IsBackEnabled = CurrentStep > 0;
@@ -604,7 +604,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
             {
                 IsLastStep = CurrentStep == Enum.GetValues(typeof(WIZARD_ICRIC_FRQ_STEPS)).Cast<int>().Max();
 
-                if (CurrentStep == 1 && !Item.FlagDatiAltroGenitore)
+                if (CurrentStep == (int)WIZARD_ICRIC_FRQ_STEPS.Step2_AltroGenitore && !Item.FlagDatiAltroGenitore)
                 {
                     CurrentStep -= 1;
                     IsBackEnabled = CurrentStep > 0;
