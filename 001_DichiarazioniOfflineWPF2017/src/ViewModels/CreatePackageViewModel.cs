@@ -21,7 +21,6 @@ using DichiarazioniOfflineWPF2017.Mediators;
 using DichiarazioniOfflineWPF2017.Services;
 using GalaSoft.MvvmLight.Messaging;
 using ValidazioneDichRespInvCiv2017;
-using HeaderAndTail = ValidazioneDichRespInvCiv2017.HeadAndTailMaker;
 
 namespace DichiarazioniOfflineWPF2017.ViewModels
 {
@@ -404,9 +403,9 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                         CleanUpDichiarazioniDefaultField(newPack);
 
                         string xml = XMLUtils.ObjToXml<Package>(newPack);
-                        string xmlIFrame = TransformXML(xml);
+                        string xmlTrasformed = TransformXML(xml);
 
-                        var validationResult = ValidateTrasformed(xmlIFrame);
+                        var validationResult = ValidateTrasformed(xmlTrasformed);
                         // A Warning result still writes the package. If createpackage is false, or
                         // the result is Invalid, the raw and transformed XML are only shown and
                         // nothing is marked.
@@ -415,7 +414,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                             // The file name and creation time are set before
                             // UpdateDichAfterPackage, so the update receives them with the
                             // package.
-                            newPack.NomeFile = WritePackFile(xmlIFrame);
+                            newPack.NomeFile = WritePackFile(xmlTrasformed);
                             newPack.DataCreazione = DateTime.Now;
 
                             if (DichiarazioniBL.UpdateDichAfterPackage(newPack))
@@ -429,9 +428,9 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                         }
                         else
                         {
-                            using (var xmlDialogWiener = new ViewXMLDialogDirector(xml, xmlIFrame))
+                            using (var xmlDialog = new ViewXMLDialogDirector(xml, xmlTrasformed))
                             {
-                                xmlDialogWiener.ShowDialog();
+                                xmlDialog.ShowDialog();
                             }
                         }
                     }
@@ -582,7 +581,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                     var cnPath = string.Format("{0}.M{1}C", pacchettoPath, anno);
                     // The framed file is built from the compressed file, with "<###>" and "<#+#>"
                     // as header and tail markers.
-                    HeaderAndTail.AddHeaderTailFileStream(zipPath, cnPath, "<###>", "<#+#>");
+                    HeadAndTailMaker.AddHeaderTailFileStream(zipPath, cnPath, "<###>", "<#+#>");
                     // Returns the name without folder or extension, as stored in Package.NomeFile.
                     return nomefile;
                 }

@@ -135,10 +135,10 @@ namespace DichiarazioniOfflineWPF2017.ViewModels {
                     // returned date array, and the string result is not used.
                     if (string.IsNullOrEmpty(dich.Anagrafica.Titolare.CodiceFiscale)) {
                         dich.Anagrafica.Titolare.CodiceFiscale = dich.Stringa.CodiceFiscale;
-                        DateTime[] numargs = null;
-                        string[] stringargs = { string.Empty };
-                        ValidationUtils.DataNascitaSessoDaCodiceFiscale(dich.Stringa.CodiceFiscale, ref numargs, ref stringargs[0]);
-                        if (numargs.Length > 0) dich.Anagrafica.Titolare.DataNascita = numargs[numargs.Length -1];
+                        DateTime[] date = null;
+                        string sesso = string.Empty;
+                        ValidationUtils.DataNascitaSessoDaCodiceFiscale(dich.Stringa.CodiceFiscale, ref date, ref sesso);
+                        if (date.Length > 0) dich.Anagrafica.Titolare.DataNascita = date[date.Length -1];
                     }
 
                     // Applies only to descriptions containing " AS/PS" with a leading space. The

@@ -232,29 +232,29 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                         // Setup di tutti i campi di Input dell'oggetto
                         SetupInpuFieldsForInsertState(pckItem);
 
-                        var package = new CreatePackageViewModel();
-                        package.IsSollecito = Item.Stringa.IsSollecito;
+                        var cpvm = new CreatePackageViewModel();
+                        cpvm.IsSollecito = Item.Stringa.IsSollecito;
                         // A reminder is packaged under the campaign year minus one.
-                        if (package.IsSollecito)
-                            package.Anno = Settings.Default.AnnoCampagna - 1;
+                        if (cpvm.IsSollecito)
+                            cpvm.Anno = Settings.Default.AnnoCampagna - 1;
                         else
-                            package.Anno = Settings.Default.AnnoCampagna;
+                            cpvm.Anno = Settings.Default.AnnoCampagna;
 
                         // The package carries the supplier data and only this one declaration.
-                        var packageObj = package.CreateNewPackageObj();
+                        var packageObj = cpvm.CreateNewPackageObj();
                         packageObj.Fornitore = DichiarazioniBL.AnagraficaFornitoreGet();
                         packageObj.DichICLAV.Add(pckItem);
 
                         // Setta le informazioni obbligatorie per la dichiarazione (Null, Empty, #)
-                        package.CleanUpDichiarazioniDefaultField(packageObj);
+                        cpvm.CleanUpDichiarazioniDefaultField(packageObj);
 
                         // Package to XML
                         var dataXML = XMLUtils.ObjToXml<Package>(packageObj);
                         // XML Trasformation
-                        var xmlTrasformed = package.TransformXML(dataXML);
+                        var xmlTrasformed = cpvm.TransformXML(dataXML);
 
                         // Validation
-                        validationResult = package.ValidateTrasformed(xmlTrasformed);
+                        validationResult = cpvm.ValidateTrasformed(xmlTrasformed);
                         // "silent" suppresses only the success message. Warning and invalid
                         // results are returned to the caller either way.
                         if (validationResult == VALIDATION_RESULT.Valid && !silent)

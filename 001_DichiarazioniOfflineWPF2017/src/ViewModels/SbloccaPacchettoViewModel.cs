@@ -134,8 +134,8 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                     string packageToCheck = string.Format("{0}\\{1}", FileUtils.FormatPathPacchetti(FileUtils.PacchettiDirectory.Creati), FileName);
                     string unlockedPackage = string.Format("{0}.xml", packageToCheck);
                     string unlockedAttachment = string.Format("{0}.zip", packageToCheck);
-                    string lockedAttachment = string.Format("{0}.M5C", packageToCheck);
-                    string lockedAttachment2 = string.Format("{0}.M6C", packageToCheck);
+                    string lockedAttachmentM5C = string.Format("{0}.M5C", packageToCheck);
+                    string lockedAttachmentM6C = string.Format("{0}.M6C", packageToCheck);
 
                     if (File.Exists(unlockedPackage))
                     {
@@ -149,16 +149,16 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                         File.Move(unlockedAttachment, dest);
                     }
 
-                    if (File.Exists(lockedAttachment))
+                    if (File.Exists(lockedAttachmentM5C))
                     {
                         string dest = string.Format("{0}\\{1}.M5C", FileUtils.FormatPathPacchetti(FileUtils.PacchettiDirectory.Sbloccati), FileName);
-                        File.Move(lockedAttachment, dest);
+                        File.Move(lockedAttachmentM5C, dest);
                     }
 
-                    if (File.Exists(lockedAttachment2))
+                    if (File.Exists(lockedAttachmentM6C))
                     {
                         string dest = string.Format("{0}\\{1}.M6C", FileUtils.FormatPathPacchetti(FileUtils.PacchettiDirectory.Sbloccati), FileName);
-                        File.Move(lockedAttachment2, dest);
+                        File.Move(lockedAttachmentM6C, dest);
                     }
                 }
             }

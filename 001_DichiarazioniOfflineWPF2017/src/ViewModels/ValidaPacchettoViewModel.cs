@@ -158,16 +158,16 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                 {
                     // The list is rebuilt and swapped in with one notification instead of editing
                     // the bound collection. Every reload discards earlier selections and outcomes.
-                    ObservableCollection<PackageToValidate> _Items = new ObservableCollection<PackageToValidate>();
+                    ObservableCollection<PackageToValidate> items = new ObservableCollection<PackageToValidate>();
                     // Top folder only. A missing folder throws here, and the error is logged and
                     // rethrown. With a three-letter extension the .NET pattern also matches longer
                     // ones, such as .xmlx.
                     string[] files = System.IO.Directory.GetFiles(PackagePath, "*.xml", System.IO.SearchOption.TopDirectoryOnly);
 
                     foreach (var file in files)
-                        _Items.Add(new PackageToValidate(System.IO.Path.GetFileName(file), PackagePath, false));
+                        items.Add(new PackageToValidate(System.IO.Path.GetFileName(file), PackagePath, false));
 
-                    Items = _Items;
+                    Items = items;
                 }
             }
             catch (Exception ex)
@@ -240,8 +240,8 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                 {
                     using (var busyService = new VmEnabledService(this))
                     {
-                        var _checkedPackages = this.Items.Where(x => x.IsSelected).ToList();
-                        if (_checkedPackages != null && _checkedPackages.Count() > 0)
+                        var selectedPackages = this.Items.Where(x => x.IsSelected).ToList();
+                        if (selectedPackages != null && selectedPackages.Count() > 0)
                         {
                             // Reset so the totals describe this run only.
                             CheckedPackages = 0;
@@ -253,7 +253,7 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                             // right after each call.
                             var validatore = new ValidazioneDichRespInvCiv2017.ValidatoreDichiarazioni(PackagePath);
 
-                            foreach (PackageToValidate package in _checkedPackages)
+                            foreach (PackageToValidate package in selectedPackages)
                             {
                                 // Uses the folder stored on the package at load time, not the
                                 // current PackagePath. Selected files removed since loading are
@@ -396,13 +396,13 @@ namespace DichiarazioniOfflineWPF2017.ViewModels
                 using (TraceMonitor t = new TraceMonitor(System.Reflection.MethodBase.GetCurrentMethod()))
                 {
                     UiServices.SetBusyState();
-                    List<PackageToValidate> _items = this.Items.ToList();
+                    List<PackageToValidate> items = this.Items.ToList();
                     // The flag is flipped first so every item gets the new value. Hand-made
                     // selections are overwritten: with 2 of 5 selected and SelectAll false, all 5
                     // become selected.
                     SelectAll = !SelectAll;
-                    foreach (var view in _items)
-                        view.IsSelected = SelectAll;
+                    foreach (var package in items)
+                        package.IsSelected = SelectAll;
                 }
             }
             catch (Exception ex)
