@@ -848,7 +848,7 @@ namespace DichiarazioniOfflineWPF2017.DAL
                 idDichiarazione = BaseDichiarazioneInsert(item);
                 // A document is stored only for IdTipoCfPIva 1. Other types skip it and the
                 // variable stays -1.
-                if (item.Anagrafica.RappresentanteLegale.IdTipoCfPIva == 1)
+                if (item.Anagrafica.RappresentanteLegale.IdTipoCfPIva == (int)TipoCF.CodiceFiscaleStandard)
                     idDocumentoRL = Documento_Gen_RL_Insert(item.Anagrafica.RappresentanteLegale.DocumentoRiconoscimento, idDichiarazione);
 
                 if (item.FlagDatiAltroGenitore)
@@ -857,7 +857,7 @@ namespace DichiarazioniOfflineWPF2017.DAL
                     idAltroGenitore = AltroGenitoreInsert(item.AltroGenitoreRL, idContattoAltroGen);
                     // The other parent's document depends on the legal representative's
                     // IdTipoCfPIva, not on the other parent's own value.
-                    if (item.Anagrafica.RappresentanteLegale.IdTipoCfPIva == 1)
+                    if (item.Anagrafica.RappresentanteLegale.IdTipoCfPIva == (int)TipoCF.CodiceFiscaleStandard)
                         idDocumentoAltroGen = Documento_AltroGen_Insert(item.AltroGenitoreRL.DocumentoRiconoscimento, idDichiarazione);
                 }
 
@@ -870,7 +870,7 @@ namespace DichiarazioniOfflineWPF2017.DAL
 
                 // An institute row is created only when IdTipoCambioIstituto is 1. FrequenzaGet
                 // reads it back under the same condition together with the age flag.
-                if (item.IdTipoCambioIstituto == 1)
+                if (item.IdTipoCambioIstituto == (int)TipoCambioIstituto.ModelloOriginario)
                     idIstituto = IstitutoInsert(item.Istituto);
 
                 // A custody decree is stored only for IdInQualitaDi above 2. This is the model
@@ -988,7 +988,7 @@ namespace DichiarazioniOfflineWPF2017.DAL
 
                 // An identity document is read only for IdTipoCfPIva 1, matching the condition
                 // under which ICRIC_FrequenzaInsert stores it.
-                if (dichiarazione.Anagrafica.RappresentanteLegale != null && dichiarazione.Anagrafica.RappresentanteLegale.IdTipoCfPIva == 1)
+                if (dichiarazione.Anagrafica.RappresentanteLegale != null && dichiarazione.Anagrafica.RappresentanteLegale.IdTipoCfPIva == (int)TipoCF.CodiceFiscaleStandard)
                 {
                     dichiarazione.Anagrafica.RappresentanteLegale.DocumentoRiconoscimento = Connection.Query<Documento>(
                                                                                                     GetCommand("cmdDocRiconoscimentoRLGet"),
@@ -1663,7 +1663,7 @@ namespace DichiarazioniOfflineWPF2017.DAL
         {
             try
             {
-                if (ret.FlagEtaCompresa5_6_15_16 && ret.IdTipoCambioIstituto == 1)
+                if (ret.FlagEtaCompresa5_6_15_16 && ret.IdTipoCambioIstituto == (int)TipoCambioIstituto.ModelloOriginario)
                 {
                     ret.Istituto = Connection.Query<Istituto, StatoPVComune, Indirizzo, Contatto, Istituto>(
                                                          GetCommand("cmdIstitutoGet"),
@@ -2088,19 +2088,19 @@ namespace DichiarazioniOfflineWPF2017.DAL
                     idRicAS_PS = this.GetIdentity();
                 if (item.HasRicoveroCaricoSSN)
                 {
-                    foreach (RicoveroACCASPS item1 in item.DatiRicoveriCaricoSSN)
-                        PeriodoRicoveroAS_PS_Insert(item1, idRicAS_PS, iddichiarazione);
+                    foreach (RicoveroACCASPS ricovero in item.DatiRicoveriCaricoSSN)
+                        PeriodoRicoveroAS_PS_Insert(ricovero, idRicAS_PS, iddichiarazione);
                 }
                 if (item.HasRicoveroCaricoProprio)
                 {
-                    foreach (RicoveroACCASPS item1 in item.DatiRicoveriCaricoProprio)
-                        PeriodoRicoveroAS_PS_Insert(item1, idRicAS_PS, iddichiarazione);
+                    foreach (RicoveroACCASPS ricovero in item.DatiRicoveriCaricoProprio)
+                        PeriodoRicoveroAS_PS_Insert(ricovero, idRicAS_PS, iddichiarazione);
                 }
                 if (item.HasRicoveroCorrenteCaricoSSN)
                 {
                     // The type is set explicitly here, both as id 3 and as the enum, so the period
                     // is stored as the current SSN-paid stay whatever the object carried.
-                    item.DatiRicoveroCorrenteCaricoSSN.IdTipoRicovero_ACC_AS_PS = 3;
+                    item.DatiRicoveroCorrenteCaricoSSN.IdTipoRicovero_ACC_AS_PS = (int)ModelEnum.TIPOLOGIA_RICOVERO_ACC_AS_PS.RICOVERO_AC_CARICO_SSN_CORRENTE;
                     item.DatiRicoveroCorrenteCaricoSSN.TipologiaRicoveroASPS = ModelEnum.TIPOLOGIA_RICOVERO_ACC_AS_PS.RICOVERO_AC_CARICO_SSN_CORRENTE;
                     PeriodoRicoveroAS_PS_Insert(item.DatiRicoveroCorrenteCaricoSSN, idRicAS_PS, iddichiarazione);
                 }
@@ -2175,13 +2175,13 @@ namespace DichiarazioniOfflineWPF2017.DAL
                     idRicAS_PS = this.GetIdentity();
                 if (item.HasRicoveroCaricoSSN)
                 {
-                    foreach (RicoveroACCASPS item1 in item.DatiRicoveriCaricoSSN)
-                        PeriodoRicoveroAS_PS_Insert(item1, idRicAS_PS, iddichiarazione);
+                    foreach (RicoveroACCASPS ricovero in item.DatiRicoveriCaricoSSN)
+                        PeriodoRicoveroAS_PS_Insert(ricovero, idRicAS_PS, iddichiarazione);
                 }
                 if (item.HasRicoveroCaricoProprio)
                 {
-                    foreach (RicoveroACCASPS item1 in item.DatiRicoveriCaricoProprio)
-                        PeriodoRicoveroAS_PS_Insert(item1, idRicAS_PS, iddichiarazione);
+                    foreach (RicoveroACCASPS ricovero in item.DatiRicoveriCaricoProprio)
+                        PeriodoRicoveroAS_PS_Insert(ricovero, idRicAS_PS, iddichiarazione);
                 }
 
             }
@@ -2224,7 +2224,7 @@ namespace DichiarazioniOfflineWPF2017.DAL
         private void SoggiorniEsteroACC_AS_PS_Get(ACC_AS_PS ret, int Anno)
         {
 
-            var soggiormeni = Connection.Query<SoggiornoEstero, StatoPVComune, Indirizzo, Periodo, SoggiornoEstero>(GetCommand("cmdSoggEsteroACC_AS_PS_Get"),
+            var soggiorniEsteroPrec = Connection.Query<SoggiornoEstero, StatoPVComune, Indirizzo, Periodo, SoggiornoEstero>(GetCommand("cmdSoggEsteroACC_AS_PS_Get"),
                                                         (sogg, spc, ind, per) =>
                                                         {
                                                             ind.StatoPVComune = spc;
@@ -2235,10 +2235,10 @@ namespace DichiarazioniOfflineWPF2017.DAL
                                                         new { IdDichiarazione = ret.Id, Anno = Anno - 1 },
                                                         splitOn: "CodiceStato,Via,Dal").ToList();
 
-            if (soggiormeni != null)
-                ret.SoggiorniAnnoPrecedente.SoggiorniEstero = new ObservableCollection<SoggiornoEstero>(soggiormeni.ToList());
+            if (soggiorniEsteroPrec != null)
+                ret.SoggiorniAnnoPrecedente.SoggiorniEstero = new ObservableCollection<SoggiornoEstero>(soggiorniEsteroPrec.ToList());
 
-            var soggiormeni1 = Connection.Query<SoggiornoEstero, StatoPVComune, Indirizzo, Periodo, SoggiornoEstero>(GetCommand("cmdSoggEsteroACC_AS_PS_Get"),
+            var soggiorniEsteroCorr = Connection.Query<SoggiornoEstero, StatoPVComune, Indirizzo, Periodo, SoggiornoEstero>(GetCommand("cmdSoggEsteroACC_AS_PS_Get"),
                                                          (sogg, spc, ind, per) =>
                                                          {
                                                              ind.StatoPVComune = spc;
@@ -2249,8 +2249,8 @@ namespace DichiarazioniOfflineWPF2017.DAL
                                                          new { IdDichiarazione = ret.Id, Anno = Anno },
                                                          splitOn: "CodiceStato,Via,Dal").ToList();
 
-            if (soggiormeni1 != null)
-                ret.SoggiorniAnnoCorrente.SoggiorniEstero = new ObservableCollection<SoggiornoEstero>(soggiormeni1.ToList());
+            if (soggiorniEsteroCorr != null)
+                ret.SoggiorniAnnoCorrente.SoggiorniEstero = new ObservableCollection<SoggiornoEstero>(soggiorniEsteroCorr.ToList());
         }
 
         private void SoggiorniEsteroInsert(ObservableCollection<SoggiornoEstero> soggiorni, int anno, int iddichiarazione)
