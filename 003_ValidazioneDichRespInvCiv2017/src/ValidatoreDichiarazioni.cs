@@ -184,14 +184,12 @@ namespace ValidazioneDichRespInvCiv2017
                         // indentation.
                         foreach (string chiave in Utility.ListaNotificheValidazione.Keys)
                         {
-                            var v = chiave;
-                            responseFileData += v;
-                            if (v != string.Empty)
+                            responseFileData += chiave;
+                            if (chiave != string.Empty)
                             {
                                 foreach (string item in (List<string>)Utility.ListaNotificheValidazione[chiave])
                                 {
-                                    string s = item;
-                                    responseFileData += "\r\n   " + s;
+                                    responseFileData += "\r\n   " + item;
                                 }
                                 responseFileData += "\r\n";
                             }
@@ -199,9 +197,8 @@ namespace ValidazioneDichRespInvCiv2017
                             {
                                 foreach (string item in (List<string>)Utility.ListaNotificheValidazione[chiave])
                                 {
-                                    string s = item;
-                                    if (responseFileData.Trim().Length > 0) responseFileData += "\r\n" + s;
-                                    else responseFileData = s;
+                                    if (responseFileData.Trim().Length > 0) responseFileData += "\r\n" + item;
+                                    else responseFileData = item;
                                 }
                             }
                         }
@@ -216,12 +213,10 @@ namespace ValidazioneDichRespInvCiv2017
                         string s = string.Empty;
                         foreach (string chiave in Utility.ListaNotificheValidazione.Keys)
                         {
-                            var v = chiave;
-                            s += v;
+                            s += chiave;
                             foreach (string item in (List<string>)Utility.ListaNotificheValidazione[chiave])
                             {
-                                string ss = item;
-                                s += "\r\n   " + ss;
+                                s += "\r\n   " + item;
                             }
                             s += "\r\n";
                         }
@@ -242,14 +237,12 @@ namespace ValidazioneDichRespInvCiv2017
                         responseFileData += "Sono stati riscontrati Errori Bloccanti e Warning:\r\n\r\n";
                         foreach (string chiave in Utility.ListaNotificheValidazione.Keys)
                         {
-                            var v = chiave;
-                            responseFileData += v;
-                            if (v != string.Empty)
+                            responseFileData += chiave;
+                            if (chiave != string.Empty)
                             {
                                 foreach (string item in (List<string>)Utility.ListaNotificheValidazione[chiave])
                                 {
-                                    string s = item;
-                                    responseFileData += "\r\n   " + s;
+                                    responseFileData += "\r\n   " + item;
                                 }
                                 responseFileData += "\r\n";
                             }
@@ -257,9 +250,8 @@ namespace ValidazioneDichRespInvCiv2017
                             {
                                 foreach (string item in (List<string>)Utility.ListaNotificheValidazione[chiave])
                                 {
-                                    string s = item;
-                                    if (responseFileData.Trim().Length > 0) responseFileData += "\r\n" + s;
-                                    else responseFileData = s;
+                                    if (responseFileData.Trim().Length > 0) responseFileData += "\r\n" + item;
+                                    else responseFileData = item;
                                 }
                             }
                         }
@@ -274,11 +266,11 @@ namespace ValidazioneDichRespInvCiv2017
                     w.Close();
                     w.Dispose();
                 }
-                catch (XmlException exxxxx)
+                catch (XmlException xmlex)
                 {
                     responseFileData = "Il file '" + Path.GetFullPath(xmlf) + "' presenta errori nella struttura Xml.";
                     StreamWriter w = new StreamWriter(responseFileName);
-                    w.Write(responseFileData + "\r\n" + exxxxx.Message);
+                    w.Write(responseFileData + "\r\n" + xmlex.Message);
                     w.Close();
                     w.Dispose();
                     // X30 marks a structural XML failure. The file is moved to the error folder so
@@ -373,7 +365,6 @@ namespace ValidazioneDichRespInvCiv2017
                 appInfoErrore = string.Empty;
                 try
                 {
-                    UTF8Encoding ut = new UTF8Encoding();
                     //validazione posizionale
                     reader = XmlReader.Create(fullFileName, settings);
 
@@ -417,24 +408,21 @@ namespace ValidazioneDichRespInvCiv2017
                                 responseFileData += "Sono stati riscontrati Errori Bloccanti:\r\n\r\n";
                                 foreach (string chiave in Utility.ListaNotificheValidazione.Keys)
                                 {
-                                    var v = chiave;
-                                    responseFileData += v;
+                                    responseFileData += chiave;
 
-                                    if (v != string.Empty)
+                                    if (chiave != string.Empty)
                                     {
                                         foreach (string item in (List<string>)Utility.ListaNotificheValidazione[chiave])
                                         {
-                                            string s = item;
-                                            responseFileData += "\r\n   " + s + "\r\n";
+                                            responseFileData += "\r\n   " + item + "\r\n";
                                         }
                                     }
                                     else
                                     {
                                         foreach (string item in (List<string>)Utility.ListaNotificheValidazione[chiave])
                                         {
-                                            string s = item;
-                                            if (responseFileData.Trim().Length > 0) responseFileData += "\r\n" + s;
-                                            else responseFileData = s;
+                                            if (responseFileData.Trim().Length > 0) responseFileData += "\r\n" + item;
+                                            else responseFileData = item;
                                         }
                                     }
                                 }
@@ -446,13 +434,11 @@ namespace ValidazioneDichRespInvCiv2017
                                 string s1 = string.Empty;
                                 foreach (string chiave in Utility.ListaNotificheValidazione.Keys)
                                 {
-                                    var v = chiave;
-                                    s1 += v;
+                                    s1 += chiave;
 
                                     foreach (string item in (List<string>)Utility.ListaNotificheValidazione[chiave])
                                     {
-                                        string s = item;
-                                        s1 += "\r\n   " + s + "\r\n";
+                                        s1 += "\r\n   " + item + "\r\n";
                                     }
                                 }
                                 generaPacchetto(fullFileName, anno);
@@ -468,24 +454,21 @@ namespace ValidazioneDichRespInvCiv2017
                                 responseFileData += "Sono stati riscontrati Errori Bloccanti e Warning:\r\n\r\n";
                                 foreach (string chiave in Utility.ListaNotificheValidazione.Keys)
                                 {
-                                    var v = chiave;
-                                    responseFileData += v;
+                                    responseFileData += chiave;
 
-                                    if (v != string.Empty)
+                                    if (chiave != string.Empty)
                                     {
                                         foreach (string item in (List<string>)Utility.ListaNotificheValidazione[chiave])
                                         {
-                                            string s = item;
-                                            responseFileData += "\r\n   " + s + "\r\n";
+                                            responseFileData += "\r\n   " + item + "\r\n";
                                         }
                                     }
                                     else
                                     {
                                         foreach (string item in (List<string>)Utility.ListaNotificheValidazione[chiave])
                                         {
-                                            string s = item;
-                                            if (responseFileData.Trim().Length > 0) responseFileData += "\r\n" + s;
-                                            else responseFileData = s;
+                                            if (responseFileData.Trim().Length > 0) responseFileData += "\r\n" + item;
+                                            else responseFileData = item;
                                         }
                                     }
                                 }
@@ -510,19 +493,19 @@ namespace ValidazioneDichRespInvCiv2017
                     w.Dispose();
 
                 }
-                catch (XmlException exxxxx)
+                catch (XmlException xmlex)
                 {
                     responseFileData = "Il file '" + Path.GetFullPath(fullFileName) + "' presenta errori nella struttura Xml.";
                     StreamWriter w = new StreamWriter(responseFileName);
-                    w.Write(responseFileData + "\r\n" + exxxxx.Message);
+                    w.Write(responseFileData + "\r\n" + xmlex.Message);
                     w.Close();
                     w.Dispose();
 
-                    erroreValidazione = erroreValidazione + responseFileData + "\r\n" + exxxxx.Message;
+                    erroreValidazione = erroreValidazione + responseFileData + "\r\n" + xmlex.Message;
                     Utility.AggiungiErrore("XML-File", "X30 | " + responseFileData, '£', 0);
                     // Unlike Valida, the XmlException is rethrown after the report is written, and
                     // the input file is not moved.
-                    throw exxxxx;
+                    throw xmlex;
                 }
                 catch (IOException ioex)
                 {
@@ -640,7 +623,7 @@ namespace ValidazioneDichRespInvCiv2017
             {
                 // The appinfo code is read off the node being validated; on a start element (an
                 // attribute error) the code captured earlier in the read loop is reused.
-                if (!(reader.NodeType == XmlNodeType.Element))
+                if (reader.NodeType != XmlNodeType.Element)
                 {
                     appInfoErrore = SchemaDichiarazioniInfo.GetAppInfoErrore(reader);
                 }
@@ -677,18 +660,18 @@ namespace ValidazioneDichRespInvCiv2017
             {
                 // The generic "non conforme" line is added only on the first blocking error, so it
                 // appears once per file.
-                if (!(statoValidazione == Utility.StatoValidazione.ErroriBloccanti))
+                if (statoValidazione != Utility.StatoValidazione.ErroriBloccanti)
                 {
                     Utility.AggiungiErrore(string.Empty, "Documento XML non conforme allo schema ", '£', 0);
                     Utility.AggiungiErrore(string.Empty, "\r\n", '£', 0);
                 }
                 // Any error that is not a pattern error is always blocking.
                 statoValidazione = Utility.StatoValidazione.ErroriBloccanti;
-                object tAppInfoErrore = SchemaDichiarazioniInfo.GetAppInfoErrore(reader);
+                string tAppInfoErrore = SchemaDichiarazioniInfo.GetAppInfoErrore(reader);
 
-                if (!string.IsNullOrEmpty((string)tAppInfoErrore))
+                if (!string.IsNullOrEmpty(tAppInfoErrore))
                 {
-                    Utility.AggiungiErrore(chiaveDichiarazione, tAppInfoErrore.ToString().Trim() + " - " + args.Message, '£', 0);
+                    Utility.AggiungiErrore(chiaveDichiarazione, tAppInfoErrore.Trim() + " - " + args.Message, '£', 0);
                     Utility.AggiungiErrore(string.Empty, "\r\n", '£', 0);
                 }
                 else
