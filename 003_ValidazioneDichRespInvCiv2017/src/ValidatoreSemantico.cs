@@ -22,10 +22,8 @@ namespace ValidazioneDichRespInvCiv2017
             this.xmlPath = xmlPath;
             try
             {
-                FileInfo input = null;
                 try
                 {
-                    input = new FileInfo(xmlPath);
                     xmlDoc = XDocument.Load(xmlPath);
                 }
                 catch (Exception)
@@ -41,9 +39,8 @@ namespace ValidazioneDichRespInvCiv2017
 
                 xmlComuni = XDocument.Load(readerComuni);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string str = ex.Message;
                 xmlDoc = null;
                 xmlComuni = null;
             }
